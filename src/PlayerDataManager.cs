@@ -66,7 +66,7 @@ public class PlayerDataManager : MonoBehaviour
 
         try
         {
-            SaveManager.Load(playerData);
+            if (!SaveManager.Load(playerData)) throw new InvalidDataException("The save file could not be loaded.");
         }
         catch (Exception ex)
         {

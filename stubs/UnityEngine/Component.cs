@@ -1,0 +1,36 @@
+// Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (engine host, not rebuilt): the
+// lifecycle methods are found by name and called by EngineHost as Unity calls them.
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        public GameObject gameObject { get; internal set; }
+        public Transform transform => gameObject.transform;
+
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
+    }
+
+    public class Behaviour : Component
+    {
+        private bool isEnabled = true;
+        internal bool awoken;
+        internal bool started;
+
+        public bool enabled
+        {
+            get => isEnabled;
+            set
+            {
+                if (value == isEnabled) return;
+                isEnabled = value;
+                if (awoken && gameObject.activeInHierarchy) EngineHost.Call(this, value ? "OnEnable" : "OnDisable");
+            }
+        }
+
+        public bool isActiveAndEnabled => isEnabled && !destroyed && gameObject.activeInHierarchy;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+    }
+}

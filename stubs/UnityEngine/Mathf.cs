@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.Mathf (engine host, not rebuilt): Unity's float arithmetic.
+using System;
+
+namespace UnityEngine
+{
+    public static class Mathf
+    {
+        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+
+        public static float Abs(float f) => Math.Abs(f);
+
+        public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;
+
+        /// <summary>Where value lies between a and b, clamped to 0..1; 0 when a equals b.</summary>
+        public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for UnityEngine.Object (engine host, not rebuilt): a name, a destroyed object compares
+// equal to null, Destroy at the end of the frame.
+namespace UnityEngine
+{
+    public class Object
+    {
+        internal bool destroyed;
+
+        public string name { get; set; }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool aNull = a is null || a.destroyed;
+            bool bNull = b is null || b.destroyed;
+            if (aNull || bNull) return aNull && bNull;
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b) => !(a == b);
+
+        public static implicit operator bool(Object o) => o != null;
+
+        public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
+
+        public override int GetHashCode() => base.GetHashCode();
+
+        public override string ToString() => name;
+
+        public static void Destroy(Object obj) => EngineHost.Destroy(obj);
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+        }
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for UnityEngine.Time (engine host, not rebuilt): the host gives each frame's delta;
+// deltaTime is scaled by timeScale.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float timeScale { get; set; } = 1f;
+        public static float deltaTime { get; private set; }
+
+        internal static void Advance(float delta)
+        {
+            deltaTime = delta * timeScale;
+        }
+
+        internal static void Reset()
+        {
+            timeScale = 1f;
+            deltaTime = 0f;
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Base of the tests: one persistent data folder for the whole run, emptied before each test, and
+/// the scene built through player/Scene.cs and run with a fixed frame time.
+/// </summary>
+public abstract class GameTest
+{
+    protected const float Frame = 0.1f;
+    protected static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+
+    protected GameTest()
+    {
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+        if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+        Directory.CreateDirectory(DataPath);
+    }
+
+    private static GameObject root;
+
+    protected static void Start(GameConfigData config = null)
+    {
+        root = Scene.Build(config);
+        EngineHost.Step(Frame);
+    }
+
+    protected static void Run(float seconds)
+    {
+        for (float t = 0; t < seconds - 0.0001f; t += Frame) EngineHost.Step(Frame);
+    }
+
+    /// <summary>Quits the way the game does and runs the frame that ends it.</summary>
+    protected static void Quit()
+    {
+        GameManager.Instance.ExitGame();
+        EngineHost.Step(Frame);
+        Assert.True(EngineHost.HasQuit);
+    }
+
+    /// <summary>The first component of that type in the scene, depth first.</summary>
+    protected static T Find<T>(Transform from = null) where T : Component
+    {
+        from ??= root.transform;
+        var component = from.GetComponent<T>();
+        for (int i = 0; component == null && i < from.childCount; i++) component = Find<T>(from.GetChild(i));
+        return component;
+    }
+
+    protected static T Field<T>(object target, string name)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var info = type.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+            if (info != null) return (T)info.GetValue(target);
+        }
+        throw new MissingFieldException(target.GetType().Name, name);
+    }
+
+    /// <summary>The shipped config with the demo switched off, as the full game ships it.</summary>
+    protected static GameConfigData FullGameConfig()
+    {
+        var config = ScriptableObject.CreateInstance<GameConfigData>();
+        string json = File.ReadAllText(Path.Combine(Resources.Folder, "GameConfigData.json")).Replace("\"isDemoVersion\": true", "\"isDemoVersion\": false");
+        JsonUtility.FromJsonOverwrite(json, config);
+        return config;
+    }
+
+    protected static SaveFilePayload ReadSave()
+    {
+        var file = JsonUtility.FromJson<EncryptedSaveFile>(File.ReadAllText(SaveManager.SavePath));
+        return JsonUtility.FromJson<SaveFilePayload>(CryptoUtility.DecryptToJson(file));
+    }
+}
