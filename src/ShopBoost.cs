@@ -43,6 +43,7 @@ public class ShopBoost : MonoBehaviour
             purchaseActions[index] = () => PurchaseBoost(boostTypes[index]);
             boostShopButtons[index].PurchaseButton.BindOnPress(purchaseActions[index]);
             boostShopButtons[index].PurchaseButton.SetCost(boostCosts[index]);
+            boostShopButtons[index].PurchaseButton.OnPurchaseUnlocked += button => button.SetPurchaseable(true);
         }
     }
 

@@ -1,4 +1,3 @@
-using LanvoNor.Core;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -10,8 +9,15 @@ public class Tooltip : UIBehaviour, IPointerEnterHandler, IPointerExitHandler
     public UnityAction<Tooltip> OnTooltipShow;
     public UnityAction<Tooltip> OnTooltipHide;
     public UnityAction<Tooltip> OnUpdateContent;
+    public event UnityAction OnDeactivated;
 
     public TooltipContent TooltipContent => tooltipContent;
+
+    protected override void OnDisable()
+    {
+        base.OnDisable();
+        OnDeactivated?.Invoke();
+    }
 
     /// <summary>
     /// Enter and exit only raise events. Showing and hiding are done by the subscribers.

@@ -42,12 +42,18 @@ public abstract class GameTest
         Assert.True(EngineHost.HasQuit);
     }
 
-    /// <summary>The first component of that type in the scene, depth first.</summary>
-    protected static T Find<T>(Transform from = null) where T : Component
+    /// <summary>A left click on the button, as the pointer gives it.</summary>
+    protected static void Click(UnityEngine.UI.Button button)
+    {
+        button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+    }
+
+    /// <summary>The first component of that type in the scene, depth first, on an object of that name if one is given.</summary>
+    protected static T Find<T>(string name = null, Transform from = null) where T : Component
     {
         from ??= root.transform;
-        var component = from.GetComponent<T>();
-        for (int i = 0; component == null && i < from.childCount; i++) component = Find<T>(from.GetChild(i));
+        var component = name == null || from.gameObject.name == name ? from.GetComponent<T>() : null;
+        for (int i = 0; component == null && i < from.childCount; i++) component = Find<T>(name, from.GetChild(i));
         return component;
     }
 

@@ -50,3 +50,11 @@ namespace UnityEngine.Serialization
         }
     }
 }
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class TextAreaAttribute : Attribute
+    {
+    }
+}

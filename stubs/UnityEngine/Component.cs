@@ -32,5 +32,10 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
+        public Coroutine StartCoroutine(System.Collections.IEnumerator routine) => CoroutineRunner.Start(this, routine);
+
+        public void StopCoroutine(Coroutine routine) => CoroutineRunner.Stop(routine);
+
+        public void StopAllCoroutines() => CoroutineRunner.StopAll(this);
     }
 }

@@ -54,6 +54,7 @@ namespace UnityEngine
 
         private static void Disabled(Behaviour behaviour)
         {
+            if (behaviour is MonoBehaviour mono) CoroutineRunner.StopAll(mono);
             Call(behaviour, "OnDisable");
         }
 
@@ -71,6 +72,8 @@ namespace UnityEngine
             {
                 if (behaviour.started && behaviour.isActiveAndEnabled) Call(behaviour, "Update");
             }
+            CoroutineRunner.Tick(false);
+            CoroutineRunner.Tick(true);
             foreach (var obj in destroyQueue.ToArray()) DestroyNow(obj);
             destroyQueue.Clear();
             if (QuitRequested && !HasQuit)
@@ -108,6 +111,7 @@ namespace UnityEngine
                 if (component is Behaviour behaviour)
                 {
                     if (behaviour.awoken && behaviour.isActiveAndEnabled) Disabled(behaviour);
+                    if (behaviour is MonoBehaviour mono) CoroutineRunner.StopAll(mono);
                     if (behaviour.awoken) Call(behaviour, "OnDestroy");
                     behaviours.Remove(behaviour);
                 }
@@ -150,6 +154,7 @@ namespace UnityEngine
             gameObjects.Clear();
             behaviours.Clear();
             destroyQueue.Clear();
+            CoroutineRunner.Clear();
             QuitRequested = false;
             HasQuit = false;
             Time.Reset();

@@ -7,6 +7,12 @@ namespace UnityEngine
     {
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
 
+        /// <summary>Rounds halves to even, as Unity does.</summary>
+        public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
+
+        /// <summary>Interpolates from a to b with t clamped to 0..1.</summary>
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+
         public static float Abs(float f) => Math.Abs(f);
 
         public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;

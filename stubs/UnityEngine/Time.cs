@@ -6,16 +6,19 @@ namespace UnityEngine
     {
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime { get; private set; }
+        public static float time { get; private set; }
 
         internal static void Advance(float delta)
         {
             deltaTime = delta * timeScale;
+            time += deltaTime;
         }
 
         internal static void Reset()
         {
             timeScale = 1f;
             deltaTime = 0f;
+            time = 0f;
         }
     }
 }
