@@ -58,3 +58,18 @@ namespace UnityEngine
     {
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>AddComponent adds the required components first when the object lacks them.</summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0;
+
+        public RequireComponent(Type requiredComponent)
+        {
+            m_Type0 = requiredComponent;
+        }
+    }
+}

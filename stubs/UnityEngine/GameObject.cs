@@ -34,6 +34,10 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (GetComponent(required.m_Type0) == null) AddComponent(required.m_Type0);
+            }
             var component = (Component)Activator.CreateInstance(type);
             component.gameObject = this;
             component.name = name;

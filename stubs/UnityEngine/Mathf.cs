@@ -13,6 +13,8 @@ namespace UnityEngine
         /// <summary>Interpolates from a to b with t clamped to 0..1.</summary>
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 
+        public static int Max(int a, int b) => Math.Max(a, b);
+
         public static float Abs(float f) => Math.Abs(f);
 
         public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;

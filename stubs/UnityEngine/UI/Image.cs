@@ -4,6 +4,7 @@ namespace UnityEngine.UI
 {
     public class Image : MonoBehaviour
     {
+        public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
     }
 }
