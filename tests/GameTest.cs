@@ -68,11 +68,15 @@ public abstract class GameTest
     }
 
     /// <summary>The shipped config with the demo switched off, as the full game ships it.</summary>
-    protected static GameConfigData FullGameConfig()
+    protected static GameConfigData FullGameConfig() => Config("\"isDemoVersion\": true", "\"isDemoVersion\": false");
+
+    /// <summary>The shipped config with one setting's text replaced.</summary>
+    protected static GameConfigData Config(string setting, string replacement)
     {
         var config = ScriptableObject.CreateInstance<GameConfigData>();
-        string json = File.ReadAllText(Path.Combine(Resources.Folder, "GameConfigData.json")).Replace("\"isDemoVersion\": true", "\"isDemoVersion\": false");
-        JsonUtility.FromJsonOverwrite(json, config);
+        string json = File.ReadAllText(Path.Combine(Resources.Folder, "GameConfigData.json"));
+        Assert.Contains(setting, json);
+        JsonUtility.FromJsonOverwrite(json.Replace(setting, replacement), config);
         return config;
     }
 

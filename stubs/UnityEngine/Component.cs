@@ -8,6 +8,8 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
+
+        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -33,6 +35,11 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(System.Collections.IEnumerator routine) => CoroutineRunner.Start(this, routine);
+
+        /// <summary>Calls the named method after time seconds of scaled time.</summary>
+        public void Invoke(string methodName, float time) => Invoker.Add(this, methodName, time);
+
+        public void CancelInvoke(string methodName) => Invoker.Cancel(this, methodName);
 
         public void StopCoroutine(Coroutine routine) => CoroutineRunner.Stop(routine);
 

@@ -16,6 +16,7 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         public static bool HasQuit { get; private set; }
         internal static event Action OnReset;
+        internal static event Action AfterUpdate;
 
         internal static void Register(GameObject gameObject) => gameObjects.Add(gameObject);
 
@@ -72,8 +73,11 @@ namespace UnityEngine
             {
                 if (behaviour.started && behaviour.isActiveAndEnabled) Call(behaviour, "Update");
             }
+            AfterUpdate?.Invoke();
             CoroutineRunner.Tick(false);
+            Invoker.Tick();
             CoroutineRunner.Tick(true);
+            Input.EndFrame();
             foreach (var obj in destroyQueue.ToArray()) DestroyNow(obj);
             destroyQueue.Clear();
             if (QuitRequested && !HasQuit)
@@ -155,6 +159,7 @@ namespace UnityEngine
             behaviours.Clear();
             destroyQueue.Clear();
             CoroutineRunner.Clear();
+            Invoker.Clear();
             QuitRequested = false;
             HasQuit = false;
             Time.Reset();

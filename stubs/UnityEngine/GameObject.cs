@@ -10,11 +10,12 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         private bool active = true;
 
-        public GameObject(string name = "GameObject")
+        public GameObject(string name = "GameObject", params Type[] components)
         {
             this.name = name;
             AddComponent<Transform>();
             EngineHost.Register(this);
+            foreach (var type in components) AddComponent(type);
         }
 
         public Transform transform => (Transform)components[0];
@@ -34,6 +35,15 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (type == typeof(RectTransform) && components[0].GetType() == typeof(Transform))
+            {
+                // A RectTransform takes the place of the plain Transform, as in Unity.
+                var rectTransform = new RectTransform { gameObject = this, name = name };
+                rectTransform.TakeOver(transform);
+                components[0].destroyed = true;
+                components[0] = rectTransform;
+                return rectTransform;
+            }
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 if (GetComponent(required.m_Type0) == null) AddComponent(required.m_Type0);
@@ -47,6 +57,15 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+
+        public T GetComponentInParent<T>()
+        {
+            for (var t = transform; t != null; t = t.parent)
+            {
+                if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(typeof(T)) is T found) return found;
+            }
+            return default;
+        }
 
         public Component GetComponent(Type type) => components.Find(c => !c.destroyed && type.IsInstanceOfType(c));
     }

@@ -15,6 +15,13 @@ namespace UnityEngine
 
         public static int Max(int a, int b) => Math.Max(a, b);
 
+        public static float Max(float a, float b) => Math.Max(a, b);
+
+        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+
+        public static bool Approximately(float a, float b) =>
+            Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8f);
+
         public static float Abs(float f) => Math.Abs(f);
 
         public static float Clamp01(float value) => value < 0f ? 0f : value > 1f ? 1f : value;

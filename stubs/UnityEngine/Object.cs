@@ -2,7 +2,7 @@
 // equal to null, Destroy at the end of the frame.
 namespace UnityEngine
 {
-    public class Object
+    public partial class Object
     {
         internal bool destroyed;
 

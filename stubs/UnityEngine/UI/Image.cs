@@ -1,8 +1,17 @@
-// Stand-in for UnityEngine.UI.Image (Unity UI package, not rebuilt): keeps the state the game sets
-// and draws nothing.
+// Stand-in for UnityEngine.UI's Graphic and Image (Unity UI package, not rebuilt): keeps the state
+// the game sets and draws nothing.
+using UnityEngine.EventSystems;
+
 namespace UnityEngine.UI
 {
-    public class Image : MonoBehaviour
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : UIBehaviour
+    {
+        public virtual Color color { get; set; } = Color.white;
+        public RectTransform rectTransform => (RectTransform)transform;
+    }
+
+    public class Image : Graphic
     {
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;

@@ -1,0 +1,34 @@
+// Stand-in for the engine's drawing parts (renderer, not rebuilt): Canvas, Camera and Gizmos keep
+// the state the game sets and draw nothing; canvases are screen-space overlay.
+namespace UnityEngine
+{
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay,
+        ScreenSpaceCamera,
+        WorldSpace
+    }
+
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
+        public Camera worldCamera { get; set; }
+
+        public static void ForceUpdateCanvases()
+        {
+        }
+    }
+
+    public class Camera : Behaviour
+    {
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; }
+
+        public static void DrawWireCube(Vector3 center, Vector3 size)
+        {
+        }
+    }
+}
