@@ -1,4 +1,3 @@
-using LanvoNor.SteamLib;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

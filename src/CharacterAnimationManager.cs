@@ -2,13 +2,16 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Holds the character's mood. Happy and Angry wear off back to Normal after moodDuration
-/// seconds; Sleepy and Normal stay until another mood is set.
+/// Holds the character's mood and passes it on to the character's look. Happy and Angry wear off
+/// back to Normal after moodDuration seconds; Sleepy and Normal stay until another mood is set.
 /// </summary>
 public class CharacterAnimationManager : MonoBehaviour
 {
     [Header("Mood Settings")]
     [SerializeField] private float moodDuration = 8f;
+
+    [Header("Appearance")]
+    [SerializeField] private CustomiseAppearance customiseAppearance;
 
     public Mood CurrentMood { get; private set; } = Mood.Normal;
 
@@ -21,6 +24,7 @@ public class CharacterAnimationManager : MonoBehaviour
 
         bool becameAngry = mood == Mood.Angry && CurrentMood != Mood.Angry;
         CurrentMood = mood;
+        customiseAppearance.SetMood(mood);
 
         if (becameAngry)
         {

@@ -1,5 +1,5 @@
 // Stand-in for the maker's UI library button (outside code, not to be had): a Button whose press
-// and select actions are bound and unbound by name. A click selects the button before it presses
+// select, drag and release actions are bound by name. A click selects the button before it presses
 // it, as Unity's selection does; a selected button stays selected until UnselectButton.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -7,9 +7,11 @@ using UnityEngine.UI;
 
 namespace SwordSlashStudio.UI
 {
-    public class BetterButton : Button
+    public class BetterButton : Button, IDragHandler, IPointerUpHandler
     {
         private readonly UnityEvent onSelect = new UnityEvent();
+        private readonly UnityEvent onDrag = new UnityEvent();
+        private readonly UnityEvent onRelease = new UnityEvent();
 
         public bool IsSelected { get; private set; }
 
@@ -19,10 +21,23 @@ namespace SwordSlashStudio.UI
 
         public void BindOnSelect(UnityAction action) => onSelect.AddListener(action);
 
-        /// <summary>Selects the button; the select actions run when it was not selected yet.</summary>
+        public void BindOnDrag(UnityAction action) => onDrag.AddListener(action);
+
+        public void BindOnRelease(UnityAction action) => onRelease.AddListener(action);
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) onDrag.Invoke();
+        }
+
+        public void OnPointerUp(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) onRelease.Invoke();
+        }
+
+        /// <summary>Selects the button and runs its select actions.</summary>
         public void SelectButton()
         {
-            if (IsSelected) return;
             IsSelected = true;
             onSelect.Invoke();
         }

@@ -17,6 +17,9 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> pressedThisFrame = new HashSet<KeyCode>();
 
+        /// <summary>Host: the pointer's position in screen pixels.</summary>
+        public static Vector3 mousePosition { get; set; }
+
         public static bool GetKeyDown(KeyCode key) => pressedThisFrame.Contains(key);
 
         /// <summary>Host: the key goes down at the next frame.</summary>

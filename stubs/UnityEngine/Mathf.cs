@@ -15,6 +15,18 @@ namespace UnityEngine
 
         public static int Max(int a, int b) => Math.Max(a, b);
 
+        public static int Min(int a, int b) => Math.Min(a, b);
+
+        public static float Min(float a, float b) => Math.Min(a, b);
+
+        public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
+
+        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+
+        public static int FloorToInt(float f) => (int)Math.Floor(f);
+
+        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
+
         public static float Max(float a, float b) => Math.Max(a, b);
 
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;

@@ -32,6 +32,21 @@ namespace UnityEngine
             return asset;
         }
 
+        /// <summary>Every asset directly in the folder, in file name order.</summary>
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            string folder = Path.Combine(Folder, path);
+            if (!Directory.Exists(folder)) return new T[0];
+            var files = Directory.GetFiles(folder, "*.json");
+            Array.Sort(files, StringComparer.Ordinal);
+            var assets = new List<T>();
+            foreach (var file in files)
+            {
+                if (Load(path.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(file), typeof(T)) is T asset) assets.Add(asset);
+            }
+            return assets.ToArray();
+        }
+
         internal static string PathOf(Object asset)
         {
             foreach (var pair in loaded)

@@ -3,5 +3,7 @@ namespace UnityEngine
 {
     public sealed class Sprite : Object
     {
+        /// <summary>A placeholder sprite has no bones.</summary>
+        public U2D.SpriteBone[] GetBones() => new U2D.SpriteBone[0];
     }
 }

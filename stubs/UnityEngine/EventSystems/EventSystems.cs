@@ -65,4 +65,53 @@ namespace UnityEngine.EventSystems
     {
         void OnPointerClick(PointerEventData eventData);
     }
+
+    public interface IPointerDownHandler : IEventSystemHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+
+    public interface IPointerUpHandler : IEventSystemHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
+    }
+
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
+    public enum EventTriggerType
+    {
+        PointerEnter,
+        PointerExit,
+        PointerDown,
+        PointerUp,
+        PointerClick,
+        Drag
+    }
+
+    /// <summary>Runs its entries' callbacks for the pointer events it receives.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerUpHandler
+    {
+        public class TriggerEvent : Events.UnityEvent<BaseEventData>
+        {
+        }
+
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public System.Collections.Generic.List<Entry> triggers { get; set; } = new System.Collections.Generic.List<Entry>();
+
+        public virtual void OnPointerUp(PointerEventData eventData)
+        {
+            foreach (var entry in triggers.ToArray())
+            {
+                if (entry.eventID == EventTriggerType.PointerUp) entry.callback.Invoke(eventData);
+            }
+        }
+    }
 }

@@ -5,6 +5,8 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     public class UnityEvent
     {
@@ -14,9 +16,25 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
 
+        public void RemoveAllListeners() => listeners.Clear();
+
         public void Invoke()
         {
             foreach (var listener in listeners.ToArray()) listener();
+        }
+    }
+
+    public class UnityEvent<T0>
+    {
+        private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
+
+        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (var listener in listeners.ToArray()) listener(arg0);
         }
     }
 }

@@ -9,6 +9,11 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
         public RectTransform rectTransform => (RectTransform)transform;
+        public virtual Material material { get; set; }
+
+        public virtual void SetMaterialDirty()
+        {
+        }
     }
 
     public class Image : Graphic
