@@ -198,7 +198,6 @@ public class AppearanceTests : GameTest
         Assert.DoesNotContain(Sprites(), s => s.sprite.name == "big_grin_grin");
 
         character.SetMood(Mood.Sleepy);
-        Run(60f);
         Assert.Contains(Sprites(), s => s.sprite.name == "closed_eyes_lids");
         Assert.Equal("Wide Eyes", Worn(AppearanceType.Eyes).appearanceName);
         character.SetMood(Mood.Normal);

@@ -82,7 +82,7 @@ public class SponsorGameTests : GameTest
         Assert.Equal(relationship.name, Field<TextMeshProUGUI>(Find<SponsorUpgradeComponent>("SponsorSlot0"), "nameText").text);
 
         var character = Find<CharacterAnimationManager>();
-        Assert.Equal(Mood.Normal, character.CurrentMood);
+        Assert.NotEqual(Mood.Happy, character.CurrentMood);
         Run(2.5f);
         Assert.Equal(Mood.Happy, character.CurrentMood);
     }

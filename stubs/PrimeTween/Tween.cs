@@ -55,6 +55,14 @@ namespace PrimeTween
             });
         }
 
+        public static Tween Color(Graphic target, UnityEngine.Color endValue, float duration, Ease ease = Ease.Default)
+        {
+            var start = target.color;
+            return Runner.Add(target, duration, ease, t => target.color = new UnityEngine.Color(
+                start.r + (endValue.r - start.r) * t, start.g + (endValue.g - start.g) * t,
+                start.b + (endValue.b - start.b) * t, start.a + (endValue.a - start.a) * t));
+        }
+
         public static Tween Scale(Transform target, Vector3 endValue, float duration, Ease ease = Ease.Default)
         {
             var start = target.localScale;

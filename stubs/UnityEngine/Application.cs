@@ -8,6 +8,7 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
+        public static bool runInBackground { get; set; }
         public static string companyName => "DefaultCompany";
         public static string productName => "Streamer";
 

@@ -163,6 +163,7 @@ namespace UnityEngine
             QuitRequested = false;
             HasQuit = false;
             Time.Reset();
+            Input.Reset();
             OnReset?.Invoke();
         }
     }

@@ -5,7 +5,13 @@ namespace UnityEngine
 {
     public static class Mathf
     {
+        public const float Deg2Rad = (float)(Math.PI / 180.0);
+
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+
+        public static float Sin(float f) => (float)Math.Sin(f);
+
+        public static float Cos(float f) => (float)Math.Cos(f);
 
         /// <summary>Rounds halves to even, as Unity does.</summary>
         public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);

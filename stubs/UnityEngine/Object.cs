@@ -28,6 +28,15 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => EngineHost.Destroy(obj);
 
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            foreach (var gameObject in EngineHost.GameObjects)
+            {
+                if (gameObject.activeInHierarchy && gameObject.GetComponent(typeof(T)) is T found) return found;
+            }
+            return null;
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
         }

@@ -21,6 +21,18 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
+        /// <summary>The first enabled camera tagged MainCamera.</summary>
+        public static Camera main
+        {
+            get
+            {
+                foreach (var gameObject in EngineHost.GameObjects)
+                {
+                    if (gameObject.tag == "MainCamera" && gameObject.activeInHierarchy && gameObject.GetComponent<Camera>() is Camera camera && camera.enabled) return camera;
+                }
+                return null;
+            }
+        }
     }
 
     public static class Gizmos

@@ -22,3 +22,11 @@ namespace UnityEngine.UI
         public float fillAmount { get; set; } = 1f;
     }
 }
+
+namespace UnityEngine.UI
+{
+    public class RawImage : Graphic
+    {
+        public Texture texture { get; set; }
+    }
+}

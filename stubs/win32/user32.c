@@ -1,0 +1,291 @@
+/* Stand-in for user32.dll (the Windows desktop, not rebuilt): the Win32 calls the game makes, each
+ * doing its job on one virtual desktop, plus desktop_* calls with which the start, the tests and a
+ * user's try set that desktop up. */
+#include <stdlib.h>
+#include <string.h>
+#include "desktop.h"
+
+#define MAX_MONITORS 8
+#define MAX_WINDOWS 64
+#define MONITOR_DEFAULTTONULL 0
+#define MONITOR_DEFAULTTOPRIMARY 1
+#define VK_LBUTTON 1
+
+typedef struct {
+    int used;
+    char title[256];
+    int visible;
+    RECT rect;
+    uint32_t fill; /* CLR_INVALID: nothing painted, the desktop shows through */
+} Window;
+
+typedef struct {
+    uint32_t cbSize;
+    RECT rcMonitor;
+    RECT rcWork;
+    uint32_t dwFlags;
+} MONITORINFO;
+
+static RECT monitors[MAX_MONITORS];
+static int monitor_count;
+static uint32_t background;
+static Window windows[MAX_WINDOWS];
+static int z_order[MAX_WINDOWS]; /* window indices, topmost first */
+static int window_count;
+static int active_window;
+static POINT cursor;
+static int buttons;
+static int initialised;
+
+void desktop_reset(void);
+
+static void ensure(void)
+{
+    if (!initialised) desktop_reset();
+}
+
+/* Handles are index + 1, so that 0 stays the null handle. */
+static Window *window_of(void *hwnd)
+{
+    intptr_t index = (intptr_t)hwnd - 1;
+    if (index < 0 || index >= MAX_WINDOWS || !windows[index].used) return NULL;
+    return &windows[index];
+}
+
+static int contains(RECT r, int32_t x, int32_t y)
+{
+    return x >= r.left && x < r.right && y >= r.top && y < r.bottom;
+}
+
+void desktop_reset(void)
+{
+    memset(windows, 0, sizeof windows);
+    window_count = 0;
+    monitor_count = 1;
+    monitors[0] = (RECT){0, 0, 1920, 1080};
+    background = 0x00302020u;
+    active_window = 0;
+    cursor = (POINT){960, 540};
+    buttons = 0;
+    initialised = 1;
+}
+
+int desktop_add_monitor(int32_t left, int32_t top, int32_t width, int32_t height)
+{
+    ensure();
+    if (monitor_count >= MAX_MONITORS) return 0;
+    monitors[monitor_count] = (RECT){left, top, left + width, top + height};
+    return ++monitor_count;
+}
+
+void desktop_set_background(uint32_t colorref)
+{
+    ensure();
+    background = colorref;
+}
+
+/* Opens a window on top of the others and returns its handle. */
+void *desktop_open_window(const char *title, int32_t left, int32_t top, int32_t width, int32_t height, uint32_t fill, int visible)
+{
+    ensure();
+    for (int i = 0; i < MAX_WINDOWS; i++) {
+        if (windows[i].used) continue;
+        Window *w = &windows[i];
+        w->used = 1;
+        strncpy(w->title, title ? title : "", sizeof w->title - 1);
+        w->title[sizeof w->title - 1] = 0;
+        w->visible = visible;
+        w->rect = (RECT){left, top, left + width, top + height};
+        w->fill = fill;
+        memmove(z_order + 1, z_order, window_count * sizeof(int));
+        z_order[0] = i;
+        window_count++;
+        return (void *)(intptr_t)(i + 1);
+    }
+    return NULL;
+}
+
+void desktop_close_window(void *hwnd)
+{
+    Window *w = window_of(hwnd);
+    if (!w) return;
+    int index = (int)(w - windows);
+    for (int i = 0; i < window_count; i++) {
+        if (z_order[i] != index) continue;
+        memmove(z_order + i, z_order + i + 1, (window_count - i - 1) * sizeof(int));
+        window_count--;
+        break;
+    }
+    if (active_window == index + 1) active_window = 0;
+    w->used = 0;
+}
+
+/* The window that the player owns: GetActiveWindow returns it. */
+void desktop_set_active_window(void *hwnd)
+{
+    active_window = window_of(hwnd) ? (int)(intptr_t)hwnd : 0;
+}
+
+void desktop_set_cursor(int32_t x, int32_t y)
+{
+    ensure();
+    cursor = (POINT){x, y};
+}
+
+void desktop_set_left_button(int down)
+{
+    buttons = down ? 1 : 0;
+}
+
+uint32_t desktop_pixel(int32_t x, int32_t y)
+{
+    ensure();
+    int on_monitor = 0;
+    for (int m = 0; m < monitor_count && !on_monitor; m++) on_monitor = contains(monitors[m], x, y);
+    if (!on_monitor) return CLR_INVALID;
+    for (int i = 0; i < window_count; i++) {
+        Window *w = &windows[z_order[i]];
+        if (w->visible && w->fill != CLR_INVALID && contains(w->rect, x, y)) return w->fill;
+    }
+    return background;
+}
+
+/* ---- user32 ---- */
+
+typedef int (*WNDENUMPROC)(void *hwnd, intptr_t lparam);
+
+int EnumWindows(WNDENUMPROC callback, intptr_t lparam)
+{
+    ensure();
+    int order[MAX_WINDOWS];
+    int count = window_count;
+    memcpy(order, z_order, count * sizeof(int));
+    for (int i = 0; i < count; i++) {
+        if (!windows[order[i]].used) continue;
+        if (!callback((void *)(intptr_t)(order[i] + 1), lparam)) break;
+    }
+    return 1;
+}
+
+int GetWindowTextLengthA(void *hwnd)
+{
+    Window *w = window_of(hwnd);
+    return w ? (int)strlen(w->title) : 0;
+}
+
+int GetWindowTextLength(void *hwnd)
+{
+    return GetWindowTextLengthA(hwnd);
+}
+
+int GetWindowTextA(void *hwnd, char *text, int max_count)
+{
+    Window *w = window_of(hwnd);
+    if (!w || !text || max_count <= 0) return 0;
+    strncpy(text, w->title, max_count - 1);
+    text[max_count - 1] = 0;
+    return (int)strlen(text);
+}
+
+int GetWindowText(void *hwnd, char *text, int max_count)
+{
+    return GetWindowTextA(hwnd, text, max_count);
+}
+
+int IsWindowVisible(void *hwnd)
+{
+    Window *w = window_of(hwnd);
+    return w && w->visible;
+}
+
+int GetWindowRect(void *hwnd, RECT *rect)
+{
+    Window *w = window_of(hwnd);
+    if (!w) return 0;
+    *rect = w->rect;
+    return 1;
+}
+
+void *GetActiveWindow(void)
+{
+    return (void *)(intptr_t)active_window;
+}
+
+static long long distance_to(RECT r, int32_t x, int32_t y)
+{
+    long long dx = x < r.left ? r.left - x : x >= r.right ? x - r.right + 1 : 0;
+    long long dy = y < r.top ? r.top - y : y >= r.bottom ? y - r.bottom + 1 : 0;
+    return dx * dx + dy * dy;
+}
+
+/* Monitor handles are index + 1. */
+void *MonitorFromPoint(POINT pt, uint32_t flags)
+{
+    ensure();
+    int nearest = 0;
+    for (int m = 0; m < monitor_count; m++) {
+        if (contains(monitors[m], pt.x, pt.y)) return (void *)(intptr_t)(m + 1);
+        if (distance_to(monitors[m], pt.x, pt.y) < distance_to(monitors[nearest], pt.x, pt.y)) nearest = m;
+    }
+    if (flags == MONITOR_DEFAULTTONULL) return NULL;
+    return (void *)(intptr_t)((flags == MONITOR_DEFAULTTOPRIMARY ? 0 : nearest) + 1);
+}
+
+/* The monitor that holds the largest part of the window. */
+void *MonitorFromWindow(void *hwnd, uint32_t flags)
+{
+    Window *w = window_of(hwnd);
+    if (!w) return flags == MONITOR_DEFAULTTONULL ? NULL : (void *)1;
+    long long best_area = 0;
+    int best = -1;
+    for (int m = 0; m < monitor_count; m++) {
+        RECT a = w->rect, b = monitors[m];
+        long long width = (a.right < b.right ? a.right : b.right) - (a.left > b.left ? a.left : b.left);
+        long long height = (a.bottom < b.bottom ? a.bottom : b.bottom) - (a.top > b.top ? a.top : b.top);
+        if (width > 0 && height > 0 && width * height > best_area) {
+            best_area = width * height;
+            best = m;
+        }
+    }
+    if (best >= 0) return (void *)(intptr_t)(best + 1);
+    POINT centre = {(w->rect.left + w->rect.right) / 2, (w->rect.top + w->rect.bottom) / 2};
+    return MonitorFromPoint(centre, flags);
+}
+
+int GetMonitorInfoA(void *hmonitor, MONITORINFO *info)
+{
+    intptr_t index = (intptr_t)hmonitor - 1;
+    if (index < 0 || index >= monitor_count || !info) return 0;
+    info->rcMonitor = monitors[index];
+    info->rcWork = monitors[index];
+    info->dwFlags = index == 0 ? 1 : 0;
+    return 1;
+}
+
+int GetMonitorInfo(void *hmonitor, MONITORINFO *info)
+{
+    return GetMonitorInfoA(hmonitor, info);
+}
+
+int GetCursorPos(POINT *point)
+{
+    ensure();
+    *point = cursor;
+    return 1;
+}
+
+short GetAsyncKeyState(int virtual_key)
+{
+    return virtual_key == VK_LBUTTON && buttons ? (short)0x8000 : 0;
+}
+
+/* The screen's device context; gdi32 reads the desktop through it. */
+void *GetDC(void *hwnd)
+{
+    return hwnd ? NULL : (void *)(intptr_t)1;
+}
+
+int ReleaseDC(void *hwnd, void *hdc)
+{
+    return hdc != NULL;
+}
