@@ -9,6 +9,7 @@ namespace UnityEngine
     {
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
+        public static bool isPlaying => true;
         public static string companyName => "DefaultCompany";
         public static string productName => "Streamer";
 

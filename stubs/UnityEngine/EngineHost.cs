@@ -164,6 +164,7 @@ namespace UnityEngine
             HasQuit = false;
             Time.Reset();
             Input.Reset();
+            Screen.Reset();
             OnReset?.Invoke();
         }
     }

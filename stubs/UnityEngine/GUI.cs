@@ -75,5 +75,11 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
+
+        internal static void Reset()
+        {
+            width = 1920;
+            height = 1080;
+        }
     }
 }

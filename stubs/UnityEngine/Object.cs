@@ -37,8 +37,34 @@ namespace UnityEngine
             return null;
         }
 
+        public static T[] FindObjectsByType<T>(FindObjectsInactive findObjectsInactive, FindObjectsSortMode sortMode) where T : Object
+        {
+            var found = new System.Collections.Generic.List<T>();
+            foreach (var gameObject in EngineHost.GameObjects)
+            {
+                if (findObjectsInactive == FindObjectsInactive.Exclude && !gameObject.activeInHierarchy) continue;
+                foreach (var component in gameObject.components)
+                {
+                    if (component is T match && !component.destroyed) found.Add(match);
+                }
+            }
+            return found.ToArray();
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
         }
+    }
+
+    public enum FindObjectsInactive
+    {
+        Exclude,
+        Include
+    }
+
+    public enum FindObjectsSortMode
+    {
+        None,
+        InstanceID
     }
 }

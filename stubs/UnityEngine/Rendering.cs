@@ -19,8 +19,19 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>An orthographic camera: screen pixels map to world units around its position.</summary>
     public class Camera : Behaviour
     {
+        public float orthographicSize { get; set; } = 5f;
+
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            float unitsPerPixel = orthographicSize * 2f / Screen.height;
+            var origin = transform.position;
+            return new Vector3(origin.x + (position.x - Screen.width / 2f) * unitsPerPixel,
+                origin.y + (position.y - Screen.height / 2f) * unitsPerPixel, origin.z + position.z);
+        }
+
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main
         {
@@ -40,6 +51,10 @@ namespace UnityEngine
         public static Color color { get; set; }
 
         public static void DrawWireCube(Vector3 center, Vector3 size)
+        {
+        }
+
+        public static void DrawCube(Vector3 center, Vector3 size)
         {
         }
     }

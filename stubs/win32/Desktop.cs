@@ -36,6 +36,30 @@ namespace Win32Desktop
         [DllImport("user32.dll", EntryPoint = "desktop_set_left_button")]
         public static extern void SetLeftButton(bool down);
 
+        [StructLayout(LayoutKind.Sequential)]
+        public struct WindowState
+        {
+            public int Left;
+            public int Top;
+            public int Right;
+            public int Bottom;
+            public int ExStyle;
+            public bool Topmost;
+            public int Alpha;
+            public int LayeredFlags;
+            public bool Glass;
+        }
+
+        [DllImport("user32.dll", EntryPoint = "desktop_window_state")]
+        public static extern bool GetWindowState(IntPtr window, out WindowState state);
+
+        /// <summary>The window's place in the z-order, 0 for the topmost.</summary>
+        [DllImport("user32.dll", EntryPoint = "desktop_z_index")]
+        public static extern int ZIndex(IntPtr window);
+
+        [DllImport("user32.dll", EntryPoint = "GetActiveWindow")]
+        public static extern IntPtr ActiveWindow();
+
         public static uint Rgb(byte r, byte g, byte b) => (uint)(r | (g << 8) | (b << 16));
     }
 }

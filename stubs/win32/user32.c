@@ -17,7 +17,34 @@ typedef struct {
     int visible;
     RECT rect;
     uint32_t fill; /* CLR_INVALID: nothing painted, the desktop shows through */
+    int32_t style;
+    int32_t ex_style;
+    int topmost;
+    uint8_t alpha; /* layered opacity, 255 opaque */
+    uint32_t layered_flags;
 } Window;
+
+typedef struct {
+    RECT rect;
+    int32_t ex_style;
+    int32_t topmost;
+    int32_t alpha;
+    int32_t layered_flags;
+    int32_t glass;
+} WindowState;
+
+#define GWL_STYLE (-16)
+#define GWL_EXSTYLE (-20)
+#define WS_EX_TOPMOST 0x00000008
+#define HWND_TOPMOST ((void *)(intptr_t)-1)
+#define HWND_NOTOPMOST ((void *)(intptr_t)-2)
+#define HWND_TOP ((void *)(intptr_t)0)
+#define HWND_BOTTOM ((void *)(intptr_t)1)
+#define SWP_NOSIZE 0x0001
+#define SWP_NOMOVE 0x0002
+#define SWP_NOZORDER 0x0004
+#define SWP_SHOWWINDOW 0x0040
+#define SWP_HIDEWINDOW 0x0080
 
 typedef struct {
     uint32_t cbSize;
@@ -50,6 +77,25 @@ static Window *window_of(void *hwnd)
     intptr_t index = (intptr_t)hwnd - 1;
     if (index < 0 || index >= MAX_WINDOWS || !windows[index].used) return NULL;
     return &windows[index];
+}
+
+/* Takes the window out of the z-order and puts it back at the top of its band: topmost windows
+ * above all others, the rest below them. */
+static void place_on_top(int index)
+{
+    for (int i = 0; i < window_count; i++) {
+        if (z_order[i] != index) continue;
+        memmove(z_order + i, z_order + i + 1, (window_count - i - 1) * sizeof(int));
+        window_count--;
+        break;
+    }
+    int at = 0;
+    if (!windows[index].topmost) {
+        while (at < window_count && windows[z_order[at]].topmost) at++;
+    }
+    memmove(z_order + at + 1, z_order + at, (window_count - at) * sizeof(int));
+    z_order[at] = index;
+    window_count++;
 }
 
 static int contains(RECT r, int32_t x, int32_t y)
@@ -97,9 +143,9 @@ void *desktop_open_window(const char *title, int32_t left, int32_t top, int32_t 
         w->visible = visible;
         w->rect = (RECT){left, top, left + width, top + height};
         w->fill = fill;
-        memmove(z_order + 1, z_order, window_count * sizeof(int));
-        z_order[0] = i;
-        window_count++;
+        w->alpha = 255;
+        z_order[window_count++] = i;
+        place_on_top(i);
         return (void *)(intptr_t)(i + 1);
     }
     return NULL;
@@ -124,6 +170,38 @@ void desktop_close_window(void *hwnd)
 void desktop_set_active_window(void *hwnd)
 {
     active_window = window_of(hwnd) ? (int)(intptr_t)hwnd : 0;
+}
+
+/* What a window's styles, layering and place say, for the tests and a user's try. */
+int desktop_window_state(void *hwnd, WindowState *state)
+{
+    Window *w = window_of(hwnd);
+    if (!w || !state) return 0;
+    state->rect = w->rect;
+    state->ex_style = w->ex_style;
+    state->topmost = w->topmost;
+    state->alpha = w->alpha;
+    state->layered_flags = (int32_t)w->layered_flags;
+    state->glass = w->fill == CLR_INVALID;
+    return 1;
+}
+
+/* The z-order position of a window, 0 for the topmost; -1 for no window. */
+int desktop_z_index(void *hwnd)
+{
+    Window *w = window_of(hwnd);
+    for (int i = 0; w && i < window_count; i++) {
+        if (z_order[i] == (int)(w - windows)) return i;
+    }
+    return -1;
+}
+
+/* Called by dwmapi: the window's frame covers its whole client area, which shows what lies
+ * behind wherever the window draws nothing. */
+void desktop_make_glass(void *hwnd)
+{
+    Window *w = window_of(hwnd);
+    if (w) w->fill = CLR_INVALID;
 }
 
 void desktop_set_cursor(int32_t x, int32_t y)
@@ -288,4 +366,65 @@ void *GetDC(void *hwnd)
 int ReleaseDC(void *hwnd, void *hdc)
 {
     return hdc != NULL;
+}
+
+int32_t GetWindowLongA(void *hwnd, int index)
+{
+    Window *w = window_of(hwnd);
+    if (!w) return 0;
+    if (index == GWL_EXSTYLE) return w->ex_style | (w->topmost ? WS_EX_TOPMOST : 0);
+    if (index == GWL_STYLE) return w->style;
+    return 0;
+}
+
+int32_t GetWindowLong(void *hwnd, int index)
+{
+    return GetWindowLongA(hwnd, index);
+}
+
+/* Returns the previous value. WS_EX_TOPMOST is only changed through SetWindowPos, as on Windows. */
+int32_t SetWindowLongA(void *hwnd, int index, int32_t value)
+{
+    Window *w = window_of(hwnd);
+    if (!w) return 0;
+    int32_t previous = GetWindowLongA(hwnd, index);
+    if (index == GWL_EXSTYLE) w->ex_style = value & ~WS_EX_TOPMOST;
+    if (index == GWL_STYLE) w->style = value;
+    return previous;
+}
+
+int32_t SetWindowLong(void *hwnd, int index, int32_t value)
+{
+    return SetWindowLongA(hwnd, index, value);
+}
+
+int SetLayeredWindowAttributes(void *hwnd, uint32_t key, uint8_t alpha, uint32_t flags)
+{
+    Window *w = window_of(hwnd);
+    if (!w) return 0;
+    w->alpha = alpha;
+    w->layered_flags = flags;
+    return 1;
+}
+
+int SetWindowPos(void *hwnd, void *insert_after, int x, int y, int cx, int cy, uint32_t flags)
+{
+    Window *w = window_of(hwnd);
+    if (!w) return 0;
+    if (!(flags & SWP_NOMOVE)) {
+        int width = w->rect.right - w->rect.left, height = w->rect.bottom - w->rect.top;
+        w->rect = (RECT){x, y, x + width, y + height};
+    }
+    if (!(flags & SWP_NOSIZE)) {
+        w->rect.right = w->rect.left + cx;
+        w->rect.bottom = w->rect.top + cy;
+    }
+    if (flags & SWP_SHOWWINDOW) w->visible = 1;
+    if (flags & SWP_HIDEWINDOW) w->visible = 0;
+    if (!(flags & SWP_NOZORDER)) {
+        if (insert_after == HWND_TOPMOST) w->topmost = 1;
+        else if (insert_after == HWND_NOTOPMOST) w->topmost = 0;
+        if (insert_after != HWND_BOTTOM) place_on_top((int)(w - windows));
+    }
+    return 1;
 }
