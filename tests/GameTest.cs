@@ -42,10 +42,13 @@ public abstract class GameTest
         Assert.True(EngineHost.HasQuit);
     }
 
-    /// <summary>A left click on the button, as the pointer gives it.</summary>
+    /// <summary>A left click on the button, as the pointer gives it: down, up, then click.</summary>
     protected static void Click(UnityEngine.UI.Button button)
     {
-        button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+        var pointer = new UnityEngine.EventSystems.PointerEventData(null);
+        (button as UnityEngine.EventSystems.IPointerDownHandler)?.OnPointerDown(pointer);
+        (button as UnityEngine.EventSystems.IPointerUpHandler)?.OnPointerUp(pointer);
+        button.OnPointerClick(pointer);
     }
 
     /// <summary>The first component of that type in the scene, depth first, on an object of that name if one is given.</summary>

@@ -1,39 +1,30 @@
-// Stand-in for the maker's UI library button (outside code, not to be had): a Button whose press
-// select, drag and release actions are bound by name. A click selects the button before it presses
-// it, as Unity's selection does; a selected button stays selected until UnselectButton.
+// Stand-in for the maker's UI library button (outside code, not to be had): a Button with press
+// (pointer down), select, drag and release (pointer up) actions bound by name. A press selects the
+// button first, as Unity's selection does; a selected button stays selected until UnselectButton.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace SwordSlashStudio.UI
 {
-    public class BetterButton : Button, IDragHandler, IPointerUpHandler
+    public class BetterButton : Button, IPointerDownHandler, IDragHandler, IPointerUpHandler
     {
+        private readonly UnityEvent onPress = new UnityEvent();
         private readonly UnityEvent onSelect = new UnityEvent();
         private readonly UnityEvent onDrag = new UnityEvent();
         private readonly UnityEvent onRelease = new UnityEvent();
 
         public bool IsSelected { get; private set; }
 
-        public void BindOnPress(UnityAction action) => onClick.AddListener(action);
+        public void BindOnPress(UnityAction action) => onPress.AddListener(action);
 
-        public void UnbindOnPress(UnityAction action) => onClick.RemoveListener(action);
+        public void UnbindOnPress(UnityAction action) => onPress.RemoveListener(action);
 
         public void BindOnSelect(UnityAction action) => onSelect.AddListener(action);
 
         public void BindOnDrag(UnityAction action) => onDrag.AddListener(action);
 
         public void BindOnRelease(UnityAction action) => onRelease.AddListener(action);
-
-        public void OnDrag(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable()) onDrag.Invoke();
-        }
-
-        public void OnPointerUp(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable()) onRelease.Invoke();
-        }
 
         /// <summary>Selects the button and runs its select actions.</summary>
         public void SelectButton()
@@ -44,10 +35,21 @@ namespace SwordSlashStudio.UI
 
         public void UnselectButton() => IsSelected = false;
 
-        public override void OnPointerClick(PointerEventData eventData)
+        public void OnPointerDown(PointerEventData eventData)
         {
-            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) SelectButton();
-            base.OnPointerClick(eventData);
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+            SelectButton();
+            onPress.Invoke();
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) onDrag.Invoke();
+        }
+
+        public void OnPointerUp(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) onRelease.Invoke();
         }
     }
 }
