@@ -23,6 +23,12 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
+        public RenderTexture targetTexture { get; set; }
+
+        /// <summary>Draws nothing: the target texture keeps what it held.</summary>
+        public void Render()
+        {
+        }
 
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {

@@ -30,3 +30,14 @@ namespace UnityEngine.UI
         public Texture texture { get; set; }
     }
 }
+
+namespace UnityEngine.UI
+{
+    /// <summary>Layout is not computed: rects keep the sizes the game sets.</summary>
+    public static class LayoutRebuilder
+    {
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
+        {
+        }
+    }
+}
