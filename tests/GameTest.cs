@@ -19,6 +19,8 @@ public abstract class GameTest
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
         if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
         Directory.CreateDirectory(DataPath);
+        // Steam keeps achievements for the whole run; each test starts with none.
+        Steamworks.SteamUserStats.ResetAllStats(true);
     }
 
     private static GameObject root;
