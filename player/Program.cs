@@ -1,5 +1,6 @@
 // Starts the game: builds the main scene and runs frames in real time at
-// Application.targetFrameRate until the game quits; --seconds N quits after N seconds.
+// Application.targetFrameRate until the game quits. --seconds N quits after N seconds; --autoplay
+// switches the auto-player on and --advertise the advertisement scroller.
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -13,7 +14,7 @@ public static class Program
         int at = Array.IndexOf(args, "--seconds");
         if (at >= 0 && at + 1 < args.Length) seconds = double.Parse(args[at + 1], System.Globalization.CultureInfo.InvariantCulture);
 
-        Scene.Build();
+        Scene.Build(autoplay: Array.IndexOf(args, "--autoplay") >= 0, advertise: Array.IndexOf(args, "--advertise") >= 0);
         var clock = Stopwatch.StartNew();
         double last = 0;
         while (!EngineHost.HasQuit)

@@ -111,8 +111,8 @@ public class SettingsManager : MonoBehaviour
         if (screenColourAnalyzer != null)
         {
             ScreenColourAnalyzer.SamplingMode mode = PlayerPrefs.GetString("DimnessMode", dimnessModeDefault) == "Surroundings" 
-                ? ScreenColourAnalyzer.SamplingMode.SurroundingsOnly 
-                : ScreenColourAnalyzer.SamplingMode.FullScreen;
+                ? ScreenColourAnalyzer.SamplingMode.RingAroundCharacter 
+                : ScreenColourAnalyzer.SamplingMode.FullScreenGrid;
             screenColourAnalyzer.SetSamplingMode(mode);
         }
         
@@ -195,8 +195,8 @@ public class SettingsManager : MonoBehaviour
         {
             // Only the exact string "Surroundings" selects surroundings-only sampling.
             ScreenColourAnalyzer.SamplingMode mode = value == "Surroundings" 
-                ? ScreenColourAnalyzer.SamplingMode.SurroundingsOnly 
-                : ScreenColourAnalyzer.SamplingMode.FullScreen;
+                ? ScreenColourAnalyzer.SamplingMode.RingAroundCharacter 
+                : ScreenColourAnalyzer.SamplingMode.FullScreenGrid;
             screenColourAnalyzer.SetSamplingMode(mode);
         }
     }

@@ -10,6 +10,14 @@ public class DesktopTests : GameTest
     private const int CharacterX = 1620, CharacterY = 880;
 
     private static ActivityDetection Activity => Find<ActivityDetection>();
+
+    /// <summary>Starts with the dimness setting on "Surroundings": the ring around the character.</summary>
+    private static void StartWithRing()
+    {
+        Start();
+        Find<SwordSlashStudio.UI.ValueSwitch>("DimnessModeSwitch").Previous();
+        Assert.Equal(ScreenColourAnalyzer.SamplingMode.RingAroundCharacter, Find<ScreenColourAnalyzer>().CurrentSamplingMode);
+    }
     private static ScreenColourAnalyzer Analyzer => Find<ScreenColourAnalyzer>();
 
     [Fact]
@@ -54,12 +62,12 @@ public class DesktopTests : GameTest
         Run(1.5f);
         Assert.Equal(Mood.Sleepy, character.CurrentMood);
         Run(Frame);
-        Assert.Contains(Sprites(), name => name == "closed_eyes_lids");
+        Assert.Contains(SpriteNames(), name => name == "closed_eyes_lids");
 
         Input.mousePosition = new Vector3(300f, 300f);
         Run(2 * Frame);
         Assert.Equal(Mood.Normal, character.CurrentMood);
-        Assert.Contains(Sprites(), name => name == "wide_eyes_white");
+        Assert.Contains(SpriteNames(), name => name == "wide_eyes_white");
 
         Desktop.OpenWindow("Lofi mix - YouTube", 100, 100, 800, 600, Desktop.Rgb(10, 10, 10));
         Run(Field<float>(Activity, "inactivityDuration") + 5f);
@@ -77,22 +85,10 @@ public class DesktopTests : GameTest
         Assert.Equal(Mood.Angry, character.CurrentMood);
     }
 
-    private static string[] Sprites()
-    {
-        var bone = Find<Transform>("RootBone");
-        var names = new System.Collections.Generic.List<string>();
-        for (int i = 0; i < bone.childCount; i++)
-        {
-            var sprite = bone.GetChild(i).GetComponent<SpriteRenderer>();
-            if (sprite != null) names.Add(sprite.sprite.name);
-        }
-        return names.ToArray();
-    }
-
     [Fact]
     public void TheRingAroundTheCharacterReportsTheColourBehindIt()
     {
-        Start();
+        StartWithRing();
         Desktop.OpenWindow("Paint", CharacterX - 300, CharacterY - 300, 600, 600, Desktop.Rgb(255, 0, 0));
         Run(0.5f);
         Assert.Equal(new Color(1f, 0f, 0f), Analyzer.AverageColor);
@@ -103,7 +99,7 @@ public class DesktopTests : GameTest
     [Fact]
     public void TheRingSkipsTheSectorBelowTheCharacter()
     {
-        Start();
+        StartWithRing();
         Desktop.SetBackground(Desktop.Rgb(0, 0, 0));
         Desktop.OpenWindow("Taskbar", CharacterX - 20, CharacterY + 90, 40, 20, Desktop.Rgb(0, 0, 255));
         Desktop.OpenWindow("Chat", CharacterX + 90, CharacterY - 10, 20, 20, Desktop.Rgb(0, 255, 0));
@@ -118,7 +114,7 @@ public class DesktopTests : GameTest
     {
         Start();
         Desktop.SetBackground(Desktop.Rgb(0, 0, 0));
-        Analyzer.SetSamplingMode(ScreenColourAnalyzer.SamplingMode.FullScreenGrid);
+        Assert.Equal(ScreenColourAnalyzer.SamplingMode.FullScreenGrid, Analyzer.CurrentSamplingMode);
         // The padded region is 1820x980 from (50, 50); the first of 4x3 samples is at (414, 295).
         Desktop.OpenWindow("Note", 405, 285, 20, 20, Desktop.Rgb(255, 255, 255));
         Run(0.5f);
@@ -129,7 +125,7 @@ public class DesktopTests : GameTest
     [Fact]
     public void DimmingFollowsTheScreenWhileAVideoPlays()
     {
-        Start();
+        StartWithRing();
         var portrait = Find<RawImage>("PortraitImage");
         Desktop.OpenWindow("Movie night - Netflix", 0, 0, 1920, 1080, Desktop.Rgb(51, 51, 51));
         Run(2f);

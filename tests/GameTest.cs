@@ -25,9 +25,9 @@ public abstract class GameTest
 
     private static GameObject root;
 
-    protected static void Start(GameConfigData config = null)
+    protected static void Start(GameConfigData config = null, bool autoplay = false, bool advertise = false)
     {
-        root = Scene.Build(config);
+        root = Scene.Build(config, autoplay, advertise);
         EngineHost.Step(Frame);
     }
 
@@ -51,6 +51,19 @@ public abstract class GameTest
         (button as UnityEngine.EventSystems.IPointerDownHandler)?.OnPointerDown(pointer);
         (button as UnityEngine.EventSystems.IPointerUpHandler)?.OnPointerUp(pointer);
         button.OnPointerClick(pointer);
+    }
+
+    /// <summary>The names of the character's sprites under its root bone.</summary>
+    protected static string[] SpriteNames()
+    {
+        var bone = Find<Transform>("RootBone");
+        var names = new System.Collections.Generic.List<string>();
+        for (int i = 0; i < bone.childCount; i++)
+        {
+            var sprite = bone.GetChild(i).GetComponent<SpriteRenderer>();
+            if (sprite != null) names.Add(sprite.sprite.name);
+        }
+        return names.ToArray();
     }
 
     /// <summary>The first component of that type in the scene, depth first, on an object of that name if one is given.</summary>

@@ -69,6 +69,15 @@ namespace PrimeTween
             return Runner.Add(target, duration, ease, t => target.localScale = start + (endValue - start) * t);
         }
 
+        public static Tween Scale(Transform target, float endValue, float duration, Ease ease = Ease.Default) =>
+            Scale(target, new Vector3(endValue, endValue, endValue), duration, ease);
+
+        public static Tween Alpha(CanvasGroup target, float endValue, float duration, Ease ease = Ease.Default)
+        {
+            float start = target.alpha;
+            return Runner.Add(target, duration, ease, t => target.alpha = start + (endValue - start) * t);
+        }
+
         public static Tween UIAnchoredPosition(RectTransform target, Vector2 endValue, float duration, Ease ease = Ease.Default)
         {
             var start = target.anchoredPosition;

@@ -16,6 +16,12 @@ namespace TMPro
     {
         public string text { get; set; } = "";
         public float fontSize { get; set; } = 36f;
+
+        public float alpha
+        {
+            get => color.a;
+            set => color = new Color(color.r, color.g, color.b, value);
+        }
         public TMP_TextInfo textInfo { get; } = new TMP_TextInfo();
 
         /// <summary>Counts the lines of the text wrapped at the rect's current width.</summary>

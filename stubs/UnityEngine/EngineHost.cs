@@ -165,6 +165,8 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Screen.Reset();
+            Application.targetFrameRate = -1;
+            QualitySettings.vSyncCount = 1;
             OnReset?.Invoke();
         }
     }

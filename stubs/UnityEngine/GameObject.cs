@@ -33,6 +33,9 @@ namespace UnityEngine
             if (was != activeInHierarchy) EngineHost.ActiveChanged(this, activeInHierarchy);
         }
 
+        public static GameObject[] FindGameObjectsWithTag(string tag) =>
+            System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(EngineHost.GameObjects, g => g.tag == tag && g.activeInHierarchy));
+
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type type)

@@ -15,4 +15,8 @@ typedef struct { int32_t x, y; } POINT;
  * else the background; CLR_INVALID off every monitor. */
 uint32_t desktop_pixel(int32_t x, int32_t y);
 
+/* Paints the desktop region (x, y, width, height) into rows of `stride` pixels at `out`, as
+ * desktop_pixel would give each pixel, with 0 off every monitor. */
+void desktop_copy_region(int32_t x, int32_t y, int32_t width, int32_t height, uint32_t *out, int32_t stride);
+
 #endif

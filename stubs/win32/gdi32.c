@@ -64,6 +64,15 @@ int BitBlt(void *dest, int x_dest, int y_dest, int width, int height, void *src,
     MemoryDC *dc = dest;
     if (!dc || dest == SCREEN_DC || dc->magic != DC_MAGIC) return 0;
     Bitmap *b = dc->selected;
+    if (src == SCREEN_DC) {
+        /* Clip to the bitmap, then paint the screen region straight into it. */
+        if (x_dest < 0) { x_src -= x_dest; width += x_dest; x_dest = 0; }
+        if (y_dest < 0) { y_src -= y_dest; height += y_dest; y_dest = 0; }
+        if (x_dest + width > b->width) width = b->width - x_dest;
+        if (y_dest + height > b->height) height = b->height - y_dest;
+        if (width > 0 && height > 0) desktop_copy_region(x_src, y_src, width, height, b->pixels + (size_t)y_dest * b->width + x_dest, b->width);
+        return 1;
+    }
     for (int y = 0; y < height; y++) {
         for (int x = 0; x < width; x++) {
             int tx = x_dest + x, ty = y_dest + y;

@@ -228,6 +228,40 @@ uint32_t desktop_pixel(int32_t x, int32_t y)
     return background;
 }
 
+static void fill(RECT area, RECT clip, int32_t x, int32_t y, uint32_t colour, uint32_t *out, int32_t stride)
+{
+    int32_t left = area.left > clip.left ? area.left : clip.left;
+    int32_t right = area.right < clip.right ? area.right : clip.right;
+    int32_t top = area.top > clip.top ? area.top : clip.top;
+    int32_t bottom = area.bottom < clip.bottom ? area.bottom : clip.bottom;
+    for (int32_t row = top; row < bottom; row++) {
+        uint32_t *line = out + (size_t)(row - y) * stride - x;
+        for (int32_t col = left; col < right; col++) line[col] = colour;
+    }
+}
+
+/* Painter's order: the background on each monitor, then the windows from the bottom up, each
+ * clipped to the monitor, so every pixel ends as desktop_pixel gives it. */
+void desktop_copy_region(int32_t x, int32_t y, int32_t width, int32_t height, uint32_t *out, int32_t stride)
+{
+    ensure();
+    RECT region = {x, y, x + width, y + height};
+    for (int32_t row = 0; row < height; row++) memset(out + (size_t)row * stride, 0, (size_t)width * sizeof(uint32_t));
+    for (int m = 0; m < monitor_count; m++) {
+        fill(monitors[m], region, x, y, background, out, stride);
+        for (int i = window_count - 1; i >= 0; i--) {
+            Window *w = &windows[z_order[i]];
+            if (!w->visible || w->fill == CLR_INVALID) continue;
+            RECT clip = monitors[m];
+            if (clip.left < region.left) clip.left = region.left;
+            if (clip.top < region.top) clip.top = region.top;
+            if (clip.right > region.right) clip.right = region.right;
+            if (clip.bottom > region.bottom) clip.bottom = region.bottom;
+            fill(w->rect, clip, x, y, w->fill, out, stride);
+        }
+    }
+}
+
 /* ---- user32 ---- */
 
 typedef int (*WNDENUMPROC)(void *hwnd, intptr_t lparam);

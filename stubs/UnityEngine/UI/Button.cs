@@ -15,6 +15,8 @@ namespace UnityEngine.UI
             set => m_Interactable = value;
         }
 
+        public ColorBlock colors { get; set; }
+
         public virtual bool IsInteractable() => m_Interactable;
     }
 
