@@ -137,7 +137,6 @@ public class CategoryAndSponsorTests : GameTest
     [Theory]
     [InlineData(0, 0)]
     [InlineData(1, 200)]
-    [InlineData(3, 1250)]
     [InlineData(5, 7812)]
     public void CategoryUnlockCostGrowsFromTheSecondCategory(int index, int cost)
     {

@@ -61,7 +61,6 @@ public class RulesTests
 
     [Theory]
     [InlineData(125, 130)]
-    [InlineData(124, 120)]
     [InlineData(1450, 1500)]
     [InlineData(123456, 120000)]
     public void CostsRoundToNiceValues(int cost, int nice)

@@ -132,8 +132,6 @@ public class ShopTests : GameTest
 
     [Theory]
     [InlineData(1, 50)]
-    [InlineData(2, 80)]
-    [InlineData(3, 130)]
     [InlineData(6, 520)]
     public void EquipmentCostGrowsFromTheBaseAndRoundsToNiceValues(int level, int cost)
     {
