@@ -187,7 +187,9 @@ public class ColourTests : GameTest
 
         Click(Find<SwordSlashStudio.UI.BetterButton>("RandomiseColours"));
         var saved = ReadSave().activeAppearance.Single(a => a.appearanceType == AppearanceType.Outfit).layersHSV;
-        Assert.Equal((Round(saved[0].h), Round(saved[0].s), Round(saved[0].v)), Sliders());
+        Assert.Equal(saved[0].h, Slider("hue").value, 0.01f);
+        Assert.Equal(saved[0].s, Slider("saturation").value, 0.01f);
+        Assert.Equal(saved[0].v, Slider("brightness").value, 0.01f);
         Assert.Equal(Rgb(saved[1].h, saved[1].s, saved[1].v), Sprite("hoodie_trim"));
     }
 
