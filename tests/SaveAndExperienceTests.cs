@@ -89,8 +89,9 @@ public class SaveAndExperienceTests : GameTest
         GameManager.PlayerData.SetLevel(5);
         Quit();
         var envelope = JsonUtility.FromJson<EncryptedSaveFile>(File.ReadAllText(SaveManager.SavePath));
-        if (part == "cipher") envelope.cipher = "A" + envelope.cipher.Substring(1);
-        else envelope.hmac = "A" + envelope.hmac.Substring(1);
+        string Altered(string base64) => (base64[0] == 'A' ? "B" : "A") + base64.Substring(1);
+        if (part == "cipher") envelope.cipher = Altered(envelope.cipher);
+        else envelope.hmac = Altered(envelope.hmac);
         File.WriteAllText(SaveManager.SavePath, JsonUtility.ToJson(envelope));
 
         Start();

@@ -130,9 +130,10 @@ public class SettingsAndExtrasTests : GameTest
         Run(0.6f);
         Assert.Equal(0.25f, GameManager.PlayerData.SponsorRelationships[0].progress);
 
+        float bits = GameManager.PlayerData.Bits;
         Find<SponsorGame>().PlaySponsorGame();
         Run(1f);
-        Assert.True(GameManager.PlayerData.Bits > 0f);
+        Assert.True(GameManager.PlayerData.Bits > bits);
     }
 
     [Fact]
