@@ -12,8 +12,7 @@ public class AppearanceTests : GameTest
     private static List<SpriteRenderer> Sprites()
     {
         Run(Frame);
-        var bone = Find<Transform>("RootBone");
-        return Enumerable.Range(0, bone.childCount).Select(i => bone.GetChild(i).GetComponent<SpriteRenderer>()).Where(s => s != null).ToList();
+        return CharacterSprites();
     }
 
     private static SpriteRenderer Sprite(string name) => Sprites().Single(s => s.sprite.name == name);
@@ -43,14 +42,6 @@ public class AppearanceTests : GameTest
             }
         }
         return items;
-    }
-
-    private static void StartFrom(System.Action<SaveFilePayload> shape)
-    {
-        Start();
-        shape(GameManager.PlayerData.GetSaveFilePayload());
-        Quit();
-        Start();
     }
 
     [Fact]

@@ -15,15 +15,6 @@ public class CategoryAndSponsorTests : GameTest
         Run(3 * Frame);
     }
 
-    /// <summary>Starts, lets the test shape the save through PlayerData, then starts again from it.</summary>
-    private static void StartFrom(System.Action<SaveFilePayload> shape, GameConfigData config = null)
-    {
-        Start(config);
-        shape(GameManager.PlayerData.GetSaveFilePayload());
-        Quit();
-        Start(config);
-    }
-
     [Fact]
     public void EmptyUnlockedListAndUnknownCategoryFallBackToTheFirst()
     {

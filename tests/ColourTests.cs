@@ -14,16 +14,7 @@ public class ColourTests : GameTest
     private static SwordSlashStudio.UI.BetterButton Layer(int index) => Find<SwordSlashStudio.UI.BetterButton>("LayerColour" + index);
     private static Color LayerColour(int index) => Find<Image>("Colour", Layer(index).transform).color;
 
-    private static Color Sprite(string name)
-    {
-        var bone = Find<Transform>("RootBone");
-        for (int i = 0; i < bone.childCount; i++)
-        {
-            var sprite = bone.GetChild(i).GetComponent<SpriteRenderer>();
-            if (sprite != null && sprite.sprite.name == name) return sprite.color;
-        }
-        throw new System.InvalidOperationException(name);
-    }
+    private static Color Sprite(string name) => CharacterSprites().Single(s => s.sprite.name == name).color;
 
     private static Color Rgb(float h, float s, float v) => Color.HSVToRGB(h / 360f, s / 100f, v / 100f);
 

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -53,18 +55,23 @@ public abstract class GameTest
         button.OnPointerClick(pointer);
     }
 
-    /// <summary>The names of the character's sprites under its root bone.</summary>
-    protected static string[] SpriteNames()
+    /// <summary>Starts, lets the test shape the save through PlayerData, then starts again from it.</summary>
+    protected static void StartFrom(Action<SaveFilePayload> shape, GameConfigData config = null)
+    {
+        Start(config);
+        shape(GameManager.PlayerData.GetSaveFilePayload());
+        Quit();
+        Start(config);
+    }
+
+    /// <summary>The character's sprites under its root bone.</summary>
+    protected static List<SpriteRenderer> CharacterSprites()
     {
         var bone = Find<Transform>("RootBone");
-        var names = new System.Collections.Generic.List<string>();
-        for (int i = 0; i < bone.childCount; i++)
-        {
-            var sprite = bone.GetChild(i).GetComponent<SpriteRenderer>();
-            if (sprite != null) names.Add(sprite.sprite.name);
-        }
-        return names.ToArray();
+        return Enumerable.Range(0, bone.childCount).Select(i => bone.GetChild(i).GetComponent<SpriteRenderer>()).Where(s => s != null).ToList();
     }
+
+    protected static string[] SpriteNames() => CharacterSprites().Select(s => s.sprite.name).ToArray();
 
     /// <summary>The first component of that type in the scene, depth first, on an object of that name if one is given.</summary>
     protected static T Find<T>(string name = null, Transform from = null) where T : Component

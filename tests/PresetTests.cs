@@ -33,11 +33,7 @@ public class PresetTests : GameTest
 
     private static void StartWithPresets(params string[] names)
     {
-        Start();
-        var data = GameManager.PlayerData;
-        foreach (var name in names) data.SaveAppearancePreset(name, data.GetAllActiveAppearance().ToArray());
-        Quit();
-        Start();
+        StartFrom(save => save.appearancePresets = names.Select(name => new AppearancePreset { presetName = name, appearances = save.activeAppearance }).ToArray());
         OpenMenu();
     }
 
@@ -97,21 +93,14 @@ public class PresetTests : GameTest
     [Fact]
     public void LoadingWearsThePresetAndSavesIt()
     {
-        Start();
-        var data = GameManager.PlayerData;
-        var look = data.GetAllActiveAppearance().Select(a => a.appearanceType == AppearanceType.Outfit
+        StartWithPresets("Gala");
+        GameManager.PlayerData.GetAppearancePresets()[0].appearances = GameManager.PlayerData.ActiveAppearance.Select(a => a.appearanceType == AppearanceType.Outfit
             ? new SavedAppearance { appearanceType = AppearanceType.Outfit, appearanceName = "Tuxedo", layersHSV = new[] { new HSV(0, 0, 10) } }
             : a).ToArray();
-        data.SaveAppearancePreset("Gala", look);
-        Quit();
-        Start();
-        OpenMenu();
         Click(Item("Gala").LoadButton);
         Run(Frame);
         Assert.Equal("Tuxedo", ReadSave().activeAppearance.Single(a => a.appearanceType == AppearanceType.Outfit).appearanceName);
-        var bone = Find<Transform>("RootBone");
-        Assert.Contains(Enumerable.Range(0, bone.childCount).Select(i => bone.GetChild(i).GetComponent<SpriteRenderer>()),
-            s => s != null && s.sprite.name == "tuxedo_body");
+        Assert.Contains("tuxedo_body", SpriteNames());
     }
 
     [Fact]

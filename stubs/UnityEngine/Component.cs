@@ -41,8 +41,6 @@ namespace UnityEngine
 
         public void CancelInvoke(string methodName) => Invoker.Cancel(this, methodName);
 
-        public void StopCoroutine(Coroutine routine) => CoroutineRunner.Stop(routine);
-
         public void StopAllCoroutines() => CoroutineRunner.StopAll(this);
     }
 }

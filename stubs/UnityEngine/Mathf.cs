@@ -27,8 +27,6 @@ namespace UnityEngine
 
         public static float Min(float a, float b) => Math.Min(a, b);
 
-        public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
-
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
 
         public static int FloorToInt(float f) => (int)Math.Floor(f);

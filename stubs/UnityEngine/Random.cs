@@ -4,11 +4,9 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static System.Random random = new System.Random();
+        private static readonly System.Random random = new System.Random();
 
         public static float value => (float)random.NextDouble();
-
-        public static void InitState(int seed) => random = new System.Random(seed);
 
         public static int Range(int minInclusive, int maxExclusive) =>
             maxExclusive > minInclusive ? random.Next(minInclusive, maxExclusive) : minInclusive;

@@ -50,8 +50,6 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) => Set(key, value);
 
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-
         public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values));
 
         private static void Set(string key, object value)

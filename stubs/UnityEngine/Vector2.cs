@@ -115,12 +115,5 @@ namespace UnityEngine
         }
 
         public static Vector2Int zero => new Vector2Int(0, 0);
-
-        public static bool operator ==(Vector2Int a, Vector2Int b) => a.x == b.x && a.y == b.y;
-        public static bool operator !=(Vector2Int a, Vector2Int b) => !(a == b);
-
-        public override bool Equals(object other) => other is Vector2Int v && this == v;
-        public override int GetHashCode() => System.HashCode.Combine(x, y);
-        public override string ToString() => $"({x}, {y})";
     }
 }

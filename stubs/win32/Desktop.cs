@@ -46,7 +46,6 @@ namespace Win32Desktop
             public int ExStyle;
             public bool Topmost;
             public int Alpha;
-            public int LayeredFlags;
             public bool Glass;
         }
 

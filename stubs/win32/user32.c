@@ -21,7 +21,6 @@ typedef struct {
     int32_t ex_style;
     int topmost;
     uint8_t alpha; /* layered opacity, 255 opaque */
-    uint32_t layered_flags;
 } Window;
 
 typedef struct {
@@ -29,7 +28,6 @@ typedef struct {
     int32_t ex_style;
     int32_t topmost;
     int32_t alpha;
-    int32_t layered_flags;
     int32_t glass;
 } WindowState;
 
@@ -181,7 +179,6 @@ int desktop_window_state(void *hwnd, WindowState *state)
     state->ex_style = w->ex_style;
     state->topmost = w->topmost;
     state->alpha = w->alpha;
-    state->layered_flags = (int32_t)w->layered_flags;
     state->glass = w->fill == CLR_INVALID;
     return 1;
 }
@@ -437,7 +434,6 @@ int SetLayeredWindowAttributes(void *hwnd, uint32_t key, uint8_t alpha, uint32_t
     Window *w = window_of(hwnd);
     if (!w) return 0;
     w->alpha = alpha;
-    w->layered_flags = flags;
     return 1;
 }
 

@@ -12,27 +12,14 @@ namespace UnityEngine.UI
 
         [SerializeField] private float m_MinValue;
         [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-
-        public float minValue
-        {
-            get => m_MinValue;
-            set => m_MinValue = value;
-        }
 
         public float maxValue
         {
             get => m_MaxValue;
             set => m_MaxValue = value;
-        }
-
-        public bool wholeNumbers
-        {
-            get => m_WholeNumbers;
-            set => m_WholeNumbers = value;
         }
 
         public float value
@@ -46,7 +33,6 @@ namespace UnityEngine.UI
         private void Set(float input, bool notify)
         {
             float clamped = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_WholeNumbers) clamped = Mathf.Round(clamped);
             if (clamped == m_Value) return;
             m_Value = clamped;
             if (notify) onValueChanged.Invoke(clamped);
