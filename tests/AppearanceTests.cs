@@ -101,6 +101,43 @@ public class AppearanceTests : GameTest
     }
 
     [Fact]
+    public void TheScenesButtonsOpenAndCloseEveryMenu()
+    {
+        Start();
+        void Press(string name) => Click(Find<SwordSlashStudio.UI.BetterButton>(name));
+        Color Border(AppearanceItemComponent item) => Field<UnityEngine.UI.Image>(item, "borderImage").color;
+        Press("AppearanceButton");
+        var grid = Grid();
+        Assert.Equal(new[] { "None", "Cap", "Headset" }, grid.Select(g => g.name));
+        Assert.Equal(new Color(1f, 0.8f, 0.2f), Border(grid[2].item));
+        Click(grid[1].item.Button);
+        Assert.Equal((Color.white, new Color(0.6f, 0.6f, 0.6f)), (Border(grid[2].item), Border(grid[1].item)));
+        Assert.Contains("cap_cap", SpriteNames());
+        Press("AppearanceCloseButton");
+        Assert.False(Find<UIMenu>("AppearanceMenu").gameObject.activeSelf);
+        Assert.DoesNotContain(Sprites(), s => s.sprite.name == "cap_cap");
+
+        Press("ConversionButton");
+        var conversion = Find<ShopConversion>();
+        Assert.Equal((0.1f.ToString("P0"), "10", "100"), (Field<TextMeshProUGUI>(conversion, "conversionEfficiencyText").text,
+            Field<TextMeshProUGUI>(conversion, "bitsText").text, Field<TextMeshProUGUI>(conversion, "clicksText").text));
+        Press("ConversionCloseButton");
+        Assert.False(Find<UIMenu>("ConversionMenu").gameObject.activeSelf);
+
+        Press("StreamButton");
+        Run(3 * Frame);
+        Assert.True(Find<CategoryButtonComponent>(from: Find<Transform>("CategoryButton0")).PurchaseButton.IsSelected);
+        Press("StreamCloseButton");
+        Assert.False(Find<UIMenu>("StreamMenu").gameObject.activeSelf);
+
+        Press("SettingsButton");
+        Assert.True(Find<UIMenu>("SettingsMenu").gameObject.activeSelf);
+        Assert.Equal(Find<RectTransform>("SettingsAnchor").position, Find<RectTransform>("SettingsPanel").position);
+        Press("SettingsCloseButton");
+        Assert.False(Find<UIMenu>("SettingsMenu").gameObject.activeSelf);
+    }
+
+    [Fact]
     public void GridShowsTheTypesItemsWearsUnlockedOnesAndPreviewsLockedOnes()
     {
         Start();

@@ -100,19 +100,13 @@ public class SettingsAndExtrasTests : GameTest
     }
 
     [Fact]
-    public void TheSchemeRecoloursActiveTaggedObjects()
+    public void TheFilesSchemeColoursTheTaggedObjectsAtStart()
     {
         Start();
-        var scheme = Resources.Load<InterfaceColourScheme>("InterfaceColourScheme");
-        scheme.ApplyInterface();
-        Assert.NotEqual(scheme.BackgroundColour, Find<Image>("SettingsBackground").color);
-
-        Find<UIMenu>("SettingsMenu").OpenMenu();
-        scheme.ApplyInterface();
-        Assert.Equal(scheme.BackgroundColour, Find<Image>("SettingsBackground").color);
-        Assert.Equal(scheme.TextColour, Find<Text>("SettingsTitle").color);
-        Assert.Equal(scheme.AccentColour, Find<Image>("SettingsAccent").color);
-        Assert.Equal(scheme.PrimaryColour, Find<BetterButton>("ExitButton").colors.normalColor);
+        Assert.Equal(new Color(0.09f, 0.08f, 0.14f, 0.95f), Find<Image>("SettingsBackground").color);
+        Assert.Equal(new Color(0.96f, 0.95f, 1f), Find<Text>("SettingsTitle").color);
+        Assert.Equal(new Color(1f, 0.78f, 0.2f), Find<Image>("SettingsAccent").color);
+        Assert.Equal(new Color(0.55f, 0.36f, 0.96f), Find<BetterButton>("ExitButton").colors.normalColor);
     }
 
     [Fact]

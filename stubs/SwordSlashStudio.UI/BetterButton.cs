@@ -1,6 +1,7 @@
 // Stand-in for the maker's UI library button (outside code, not to be had): a Button with press
 // (pointer down), select, drag and release (pointer up) actions bound by name. A press selects the
 // button first, as Unity's selection does; a selected button stays selected until UnselectButton.
+// Its select and unselect events are the ones its inspector shows.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -11,10 +12,15 @@ namespace SwordSlashStudio.UI
     {
         private readonly UnityEvent onPress = new UnityEvent();
         private readonly UnityEvent onSelect = new UnityEvent();
+        private readonly UnityEvent onUnselect = new UnityEvent();
         private readonly UnityEvent onDrag = new UnityEvent();
         private readonly UnityEvent onRelease = new UnityEvent();
 
         public bool IsSelected { get; private set; }
+
+        public UnityEvent OnSelected => onSelect;
+
+        public UnityEvent OnUnselected => onUnselect;
 
         public void BindOnPress(UnityAction action) => onPress.AddListener(action);
 
@@ -33,7 +39,12 @@ namespace SwordSlashStudio.UI
             onSelect.Invoke();
         }
 
-        public void UnselectButton() => IsSelected = false;
+        public void UnselectButton()
+        {
+            if (!IsSelected) return;
+            IsSelected = false;
+            onUnselect.Invoke();
+        }
 
         public void OnPointerDown(PointerEventData eventData)
         {

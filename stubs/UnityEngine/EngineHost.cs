@@ -1,5 +1,6 @@
 // Part of the engine stand-in (engine host, not rebuilt): the player loop that the start and the
-// tests drive. It runs the lifecycle of every MonoBehaviour as Unity orders it.
+// tests drive. It runs the lifecycle of every MonoBehaviour as Unity orders it; Start and Update
+// follow the project's script execution order, then the order the components were added.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -13,6 +14,9 @@ namespace UnityEngine
         private static readonly List<Object> destroyQueue = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
+        /// <summary>The project's script execution order: a type with a higher number runs later; others are at 0.</summary>
+        public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
+
         public static bool QuitRequested { get; internal set; }
         public static bool HasQuit { get; private set; }
         internal static event Action OnReset;
@@ -25,7 +29,8 @@ namespace UnityEngine
         internal static void Added(Component component)
         {
             if (!(component is Behaviour behaviour)) return;
-            behaviours.Add(behaviour);
+            int Order(Behaviour b) => ExecutionOrder.TryGetValue(b.GetType(), out int order) ? order : 0;
+            behaviours.Insert(behaviours.FindLastIndex(b => Order(b) <= Order(behaviour)) + 1, behaviour);
             if (component.gameObject.activeInHierarchy) Enable(behaviour);
         }
 

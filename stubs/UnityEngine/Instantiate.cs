@@ -1,7 +1,7 @@
 // Part of the engine stand-in (engine host, not rebuilt): Object.Instantiate copies a GameObject
 // hierarchy with every component's serialized fields; references into the copied hierarchy point
 // at the copies, and the copy keeps the original's activeSelf. Listeners added at run time and
-// fields that are not serialized are not copied, as in Unity.
+// fields that are not serialized are not copied, as in Unity; persistent listeners are.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -82,8 +82,8 @@ namespace UnityEngine
                     return value;
                 case Delegate _:
                     return null;
-                case UnityEvent _:
-                    return Activator.CreateInstance(value.GetType());
+                case UnityEvent unityEvent:
+                    return unityEvent.CopyPersistent(map);
                 case Array array:
                     var newArray = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
                     for (int i = 0; i < array.Length; i++) newArray.SetValue(Copy(array.GetValue(i), map), i);

@@ -39,7 +39,7 @@ namespace UnityEngine
         internal static IEnumerable<FieldInfo> Fields(Type type)
         {
             var chain = new List<Type>();
-            for (var t = type; t != null && t != typeof(object) && t.Namespace != "UnityEngine"; t = t.BaseType) chain.Insert(0, t);
+            for (var t = type; t != null && t != typeof(object) && (t.Namespace != "UnityEngine" || t.IsValueType); t = t.BaseType) chain.Insert(0, t);
             foreach (var t in chain)
             {
                 foreach (var field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

@@ -1,5 +1,8 @@
 // Stand-in for UnityEngine.Events (engine host, not rebuilt): actions and events with listeners.
+// Persistent listeners (the inspector's, written by UnityEditor.Events.UnityEventTools) run before
+// the ones added at run time and are copied by Instantiate, pointing at the copies.
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -11,6 +14,16 @@ namespace UnityEngine.Events
     public class UnityEvent
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
+        private readonly List<(Object target, MethodInfo method)> persistentCalls = new List<(Object, MethodInfo)>();
+
+        internal void AddPersistentListener(UnityAction call) => persistentCalls.Add(((Object)call.Target, call.Method));
+
+        internal UnityEvent CopyPersistent(Dictionary<Object, Object> map)
+        {
+            var copy = (UnityEvent)System.Activator.CreateInstance(GetType());
+            foreach (var (target, method) in persistentCalls) copy.persistentCalls.Add((map.TryGetValue(target, out var mapped) ? mapped : target, method));
+            return copy;
+        }
 
         public void AddListener(UnityAction call) => listeners.Add(call);
 
@@ -20,6 +33,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            foreach (var (target, method) in persistentCalls) method.Invoke(target, null);
             foreach (var listener in listeners.ToArray()) listener();
         }
     }
