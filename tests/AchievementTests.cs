@@ -38,6 +38,12 @@ public class AchievementTests : GameTest
         Assert.True(Unlocked(SteamAchievement.max_all_sponsors_fps));
         Assert.False(Unlocked(SteamAchievement.unlock_all_sponsors_moba));
         Assert.False(Unlocked(SteamAchievement.unlock_all_sponsors_all));
+        Quit();
+        Start();
+        data = GameManager.PlayerData;
+        Assert.Equal("10/10", Find<TMPro.TextMeshProUGUI>("ProgressText").text);
+        Assert.Equal(GameManager.StreamCategories.Categories[0].Sponsors.Select(s => s.Name),
+            Enumerable.Range(0, 10).Select(i => Field<TMPro.TextMeshProUGUI>(Find<SponsorUpgradeComponent>("SponsorSlot" + i), "nameText").text));
         foreach (var category in GameManager.StreamCategories.Categories) Relate(category.Name, 1);
         data.SetCameraLevel(2);
         Assert.True(Unlocked(SteamAchievement.unlock_all_sponsors_all));

@@ -109,7 +109,7 @@ public class CategoryAndSponsorTests : GameTest
     public void MaxedSponsorShowsCompleteAndLevelZeroCannotBeBought(bool demo, string content)
     {
         var config = demo ? null : FullGameConfig();
-        int max = 5;
+        int max = 10;
         StartFrom(save => save.sponsorRelationships = new[]
         {
             new SponsorRelationship { name = "Crosshair Energy", level = max },
