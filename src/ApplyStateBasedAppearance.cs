@@ -28,15 +28,16 @@ public class ApplyStateBasedAppearance
         playerData = _playerData;
         setAppearanceSprites = _setAppearanceSprites;
 
-        // The base entries are a snapshot taken now. Later equip changes are only seen after
-        // RefreshBaseAppearances.
+        // The base entries are a snapshot taken now and again by RefreshBaseAppearances whenever
+        // PlayerData changes.
         StoreBaseAppearances();
+        playerData.OnUpdateData += RefreshBaseAppearances;
     }
 
     // Cleanup method called by CustomiseAppearance
     public void Cleanup()
     {
-        // No subscriptions to clean up in this component
+        playerData.OnUpdateData -= RefreshBaseAppearances;
     }
 
     // Store base appearances from player's currently equipped appearances

@@ -473,6 +473,8 @@ public class CustomiseAppearanceColours
       {
         HSV currentHSV = headAppearance.Value.layersHSV[0];
         colourSelectionHistorySwatches.AddColorToHistory(currentHSV);
+        manager.UpdateColorsSilently(AppearanceType.Head, headAppearance.Value.layersHSV, 0);
+        customiseColour.PlayerData.UpdateActiveAppearance(headAppearance.Value);
       }
 
       isSkinColourMode = false;

@@ -46,7 +46,7 @@ public class PupilsFollowMouse : MonoBehaviour
             // toward maxDistance.
             worldPos.z = pupils.position.z; 
             
-            Vector3 delta = Vector3.ClampMagnitude(worldPos - pupils.position, maxDistance);
+            Vector3 delta = Vector3.ClampMagnitude(worldPos - pupils.parent.TransformPoint(originLocalPosition), maxDistance);
             
             Vector3 targetLocalPos = originLocalPosition + delta;
             

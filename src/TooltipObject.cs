@@ -133,11 +133,12 @@ public class TooltipObject : MonoBehaviour
 
     public void ConfigureTooltip(Tooltip tooltip)
     {
-        // Stops the previous target's content updates so only the current target can rewrite the
-        // text.
+        // Unbinds the previous target so only the current target can rewrite the text or hide the
+        // tooltip.
         if (currentTooltip != null)
         {
             currentTooltip.OnUpdateContent -= SetContent;
+            currentTooltip.OnDeactivated -= HideTooltip;
         }
 
         currentTooltip = tooltip;

@@ -79,7 +79,7 @@ public class AppearanceTests : GameTest
     {
         Start();
         var layers = Resources.LoadAll<AppearanceItemData>("Appearance/Head").Single().Appearance.layers.Length
-            + GameManager.PlayerData.ActiveAppearance.Sum(a => a.appearanceType == AppearanceType.Head ? 0 : 1)
+            + GameManager.PlayerData.ActiveAppearance.Sum(a => a.appearanceType == AppearanceType.Head || a.appearanceName == "None" ? 0 : 1)
             + 2;
         Assert.Equal(layers, Sprites().Count);
 
@@ -193,5 +193,19 @@ public class AppearanceTests : GameTest
         Assert.Equal("Wide Eyes", Worn(AppearanceType.Eyes).appearanceName);
         character.SetMood(Mood.Normal);
         Assert.Contains(Sprites(), s => s.sprite.name == "wide_eyes_white");
+    }
+
+    [Fact]
+    public void ALockedItemPreviewedInAnEmptySlotIsTakenOffWhenTheMenuCloses()
+    {
+        Start();
+        byte[] before = File.ReadAllBytes(SaveManager.SavePath);
+        OpenMode(AppearanceType.Accessory, 2);
+        Click(Grid().Single(g => g.name == "Cap").item.Button);
+        Assert.Contains(Sprites(), s => s.sprite.name.StartsWith("cap"));
+
+        Find<UIMenu>("AppearanceMenu").CloseMenu();
+        Assert.DoesNotContain(Sprites(), s => s.sprite.name.StartsWith("cap"));
+        Assert.Equal(before, File.ReadAllBytes(SaveManager.SavePath));
     }
 }

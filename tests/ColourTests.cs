@@ -262,4 +262,39 @@ public class ColourTests : GameTest
         Assert.Equal(Rgb(0, 0, 80), Sprite("wide_eyes_lashes"));
         Assert.Equal(Color.white, Sprite("wide_eyes_white"));
     }
+
+    [Fact]
+    public void TheSkinColourIsSavedWhenThePanelIsLeft()
+    {
+        Start();
+        Find<UIMenu>("AppearanceMenu").OpenMenu();
+        Click(Find<SwordSlashStudio.UI.BetterButton>("SkinColour"));
+        Slider("hue").value = 2f;
+        Run(Frame);
+        Click(Find<SwordSlashStudio.UI.BetterButton>("ExitColours"));
+        Find<UIMenu>("AppearanceMenu").CloseMenu();
+        Quit();
+
+        Start();
+        Assert.Equal(2f, ReadSave().activeAppearance.Single(a => a.appearanceType == AppearanceType.Head).layersHSV[0].h);
+        Assert.Equal(Rgb(2, 35, 95), Sprite("round_head_skin"));
+        Assert.Equal(Rgb(2, 35, 95), Find<SpriteRenderer>("BodyLayer1").color);
+    }
+
+    [Fact]
+    public void ARecolourOutlastsSleepOnEyesTheSaveCheckPutOn()
+    {
+        StartFrom(save => save.activeAppearance = save.activeAppearance.Select(a => a.appearanceType != AppearanceType.Eyes ? a
+            : new SavedAppearance { appearanceType = AppearanceType.Eyes, appearanceName = "Star Eyes" }).ToArray());
+        OpenLayer(AppearanceType.Eyes, 0);
+        Slider("saturation").value = 100f;
+        Run(Frame);
+        Click(Find<SwordSlashStudio.UI.BetterButton>("ExitColours"));
+
+        var character = Find<CharacterAnimationManager>();
+        character.SetMood(Mood.Sleepy);
+        character.SetMood(Mood.Normal);
+        Run(Frame);
+        Assert.Equal(Rgb(0, 100, 15), Sprite("wide_eyes_lashes"));
+    }
 }

@@ -164,4 +164,28 @@ public class WindowAndOverlayTests : GameTest
         Assert.Equal(0f, pupils.localPosition.x, 4);
         Assert.Equal(0.2f, pupils.localPosition.y, 4);
     }
+
+    [Fact]
+    public void SwitchingOffAnEarlierTooltipLeavesTheShownOneUp()
+    {
+        Start();
+        var monitor = Find<Tooltip>(from: Find<Transform>("EquipmentSlot0"));
+        monitor.OnPointerEnter(new PointerEventData(null));
+        monitor.OnPointerExit(new PointerEventData(null));
+        Find<Tooltip>(from: Find<Transform>("EquipmentSlot1")).OnPointerEnter(new PointerEventData(null));
+        monitor.gameObject.SetActive(false);
+        Assert.True(Shown.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void PupilsSettleOnAMouseResting()
+    {
+        Start();
+        var pupils = Find<Transform>("PupilsBone");
+        Input.mousePosition = new Vector3(960f + 0.1f * 108f, 540f);
+        Run(0.5f);
+        Assert.Equal(0.1f, pupils.localPosition.x, 4);
+        Run(Frame);
+        Assert.Equal(0.1f, pupils.localPosition.x, 4);
+    }
 }
