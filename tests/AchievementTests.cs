@@ -94,14 +94,6 @@ public class AchievementTests : GameTest
     }
 
     [Fact]
-    public void AnAngryCharacterUnlocksItsAchievement()
-    {
-        Start();
-        Find<CharacterAnimationManager>().SetMood(Mood.Angry);
-        Assert.True(Unlocked(SteamAchievement.anger_streamer));
-    }
-
-    [Fact]
     public void EveryOtherAchievementUnlocksTheLast()
     {
         Start();

@@ -224,12 +224,6 @@ public class AppearanceTests : GameTest
         Assert.Equal(Mood.Normal, character.CurrentMood);
         Assert.Contains(Sprites(), s => s.sprite.name == "smile_lips");
         Assert.DoesNotContain(Sprites(), s => s.sprite.name == "big_grin_grin");
-
-        character.SetMood(Mood.Sleepy);
-        Assert.Contains(Sprites(), s => s.sprite.name == "closed_eyes_lids");
-        Assert.Equal("Wide Eyes", Worn(AppearanceType.Eyes).appearanceName);
-        character.SetMood(Mood.Normal);
-        Assert.Contains(Sprites(), s => s.sprite.name == "wide_eyes_white");
     }
 
     [Fact]

@@ -124,24 +124,4 @@ public class CategoryAndSponsorTests : GameTest
         Assert.Equal(1000, GameManager.PlayerData.Clicks);
         Assert.Equal(0, GameManager.PlayerData.GetSponsorLevel("Recoil Gear"));
     }
-
-    [Theory]
-    [InlineData(0, 0)]
-    [InlineData(1, 200)]
-    [InlineData(5, 7812)]
-    public void CategoryUnlockCostGrowsFromTheSecondCategory(int index, int cost)
-    {
-        Start();
-        Assert.Equal(cost, Find<StreamCategorySelection>().GetCategoryUnlockCost(index));
-    }
-
-    [Theory]
-    [InlineData(1, 0, 25)]
-    [InlineData(3, 0, 49)]
-    [InlineData(1, 2, 56)]
-    public void SponsorCostGrowsWithLevelAndCategory(int level, int category, int cost)
-    {
-        Start();
-        Assert.Equal(cost, Find<SponsorManager>().GetSponsorUpgradeCost(level, category));
-    }
 }

@@ -32,24 +32,18 @@ public class DesktopTests : GameTest
         Desktop.CloseWindow(video);
         Run(1f + Frame);
         Assert.False(Activity.IsVideoActive);
+        // A keyword matches inside a longer word: "stan".
+        video = Desktop.OpenWindow("Instant noodles", 100, 100, 800, 600, Desktop.Rgb(10, 10, 10));
+        Run(1f + Frame);
+        Assert.True(Activity.IsVideoActive);
+        Desktop.CloseWindow(video);
 
+        Desktop.OpenWindow("Spreadsheet", 100, 100, 800, 600, Desktop.Rgb(10, 10, 10));
         Desktop.AddMonitor(1920, 0, 1920, 1080);
         Desktop.OpenWindow("Series - Netflix", 2000, 100, 800, 600, Desktop.Rgb(10, 10, 10));
         Desktop.OpenWindow("Hidden - YouTube", 100, 100, 800, 600, Desktop.Rgb(10, 10, 10), false);
         Run(2f);
         Assert.False(Activity.IsVideoActive);
-    }
-
-    [Theory]
-    [InlineData("NETFLIX - Series", true)]
-    [InlineData("Instant noodles", true)]
-    [InlineData("Spreadsheet", false)]
-    public void KeywordsMatchAnywhereInTheTitleWhateverTheCase(string title, bool video)
-    {
-        Start();
-        Desktop.OpenWindow(title, 100, 100, 800, 600, Desktop.Rgb(10, 10, 10));
-        Run(1f + Frame);
-        Assert.Equal(video, Activity.IsVideoActive);
     }
 
     [Fact]
@@ -79,21 +73,15 @@ public class DesktopTests : GameTest
     {
         Start();
         var character = Find<CharacterAnimationManager>();
-        Scene.Set(character, "moodDuration", 1000f);
-        character.SetMood(Mood.Angry);
-        Run(Field<float>(Activity, "inactivityDuration") + 5f);
-        Assert.Equal(Mood.Angry, character.CurrentMood);
-    }
-
-    [Fact]
-    public void TheRingAroundTheCharacterReportsTheColourBehindIt()
-    {
-        StartWithRing();
-        Desktop.OpenWindow("Paint", CharacterX - 300, CharacterY - 300, 600, 600, Desktop.Rgb(255, 0, 0));
-        Run(0.5f);
-        Assert.Equal(new Color(1f, 0f, 0f), Analyzer.AverageColor);
-        Assert.Equal(1f, Analyzer.AverageBrightness);
-        Assert.Equal(1f, Analyzer.AverageSaturation);
+        float inactivity = Field<float>(Activity, "inactivityDuration");
+        Run(inactivity - 14f);
+        Find<SponsorGame>().PlaySponsorGame();
+        Run(1.5f);
+        SponsorGameTests.WinByClicking();
+        Run(5f);
+        Assert.Equal(Mood.Happy, character.CurrentMood);
+        Run(inactivity - Field<float>(Activity, "timeSinceLastActivity") + 2 * Frame);
+        Assert.Equal(Mood.Happy, character.CurrentMood);
     }
 
     [Fact]

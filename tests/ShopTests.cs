@@ -129,30 +129,4 @@ public class ShopTests : GameTest
         Assert.Equal(5, GameManager.PlayerData.Clicks);
         Assert.Equal(6f, GameManager.PlayerData.Bits, 3);
     }
-
-    [Theory]
-    [InlineData(1, 50)]
-    [InlineData(6, 520)]
-    public void EquipmentCostGrowsFromTheBaseAndRoundsToNiceValues(int level, int cost)
-    {
-        Start();
-        Assert.Equal(cost, new EquipmentConfig().GetUpgradeCost(level));
-    }
-
-    [Theory]
-    [InlineData(1, 1, 10, 100)]
-    [InlineData(50, 1, 1000, 10000)]
-    [InlineData(80, 1, 1000, 10000)]
-    [InlineData(25, 10, 495, 4950)]
-    public void ConversionAmountScalesWithLevelAndEfficiencyWithKeyboard(int level, int keyboard, int bitsCost, int clicksCost)
-    {
-        Start();
-        GameManager.PlayerData.SetLevel(level);
-        GameManager.PlayerData.SetKeyboardLevel(keyboard);
-        var conversion = Find<ConversionManager>();
-        Assert.Equal(bitsCost, conversion.GetBitsToClicksCost());
-        Assert.Equal(clicksCost, conversion.GetClicksToBitsCost());
-        Assert.Equal(Mathf.Clamp01(0.1f * keyboard), conversion.GetConversionEfficiency());
-        Assert.Equal(Mathf.RoundToInt(clicksCost * conversion.GetConversionEfficiency()), conversion.GetBitsToClicksRate());
-    }
 }

@@ -12,7 +12,7 @@ public class SponsorGameTests : GameTest
     private static Animator Letter => Find<Animator>("SponsorLetter");
 
     /// <summary>Clicks every target in the container each frame until the points goal is reached.</summary>
-    private static int WinByClicking()
+    internal static int WinByClicking()
     {
         int clicks = 0;
         for (int frame = 0; frame < 300 && PointsFill.fillAmount < 1f; frame++)
