@@ -18,6 +18,8 @@ public class ColourTests : GameTest
 
     private static Color Rgb(float h, float s, float v) => Color.HSVToRGB(h / 360f, s / 100f, v / 100f);
 
+    private static HSV[] SavedLayers(AppearanceType type) => ReadSave().activeAppearance.Single(a => a.appearanceType == type).layersHSV;
+
     private static void OpenLayer(AppearanceType type, int layer)
     {
         Find<UIMenu>("AppearanceMenu").OpenMenu();
@@ -75,7 +77,7 @@ public class ColourTests : GameTest
         Click(Find<SwordSlashStudio.UI.BetterButton>("ExitColours"));
         Assert.Equal(Rgb(210, 0, 50), Find<Image>("Colour", Find<Transform>("Swatch0")).color);
         Assert.False(Find<BetterButton>("Undo").interactable);
-        var saved = ReadSave().activeAppearance.Single(a => a.appearanceType == AppearanceType.Outfit).layersHSV;
+        var saved = SavedLayers(AppearanceType.Outfit);
         Assert.Equal((210f, 0f, 50f), (saved[0].h, saved[0].s, saved[0].v));
         Assert.Equal((0f, 0f, 90f), (saved[1].h, saved[1].s, saved[1].v));
     }
@@ -174,10 +176,12 @@ public class ColourTests : GameTest
         Click(Find<SwordSlashStudio.UI.BetterButton>("ResetColours"));
         Assert.Equal((210f, 50f, 60f), Sliders());
         Assert.Equal(Rgb(210, 50, 60), Sprite("hoodie_body"));
-        Assert.Equal(210f, ReadSave().activeAppearance.Single(a => a.appearanceType == AppearanceType.Outfit).layersHSV[0].h);
+        Assert.Equal(210f, SavedLayers(AppearanceType.Outfit)[0].h);
 
         Click(Find<SwordSlashStudio.UI.BetterButton>("RandomiseColours"));
-        var saved = ReadSave().activeAppearance.Single(a => a.appearanceType == AppearanceType.Outfit).layersHSV;
+        var saved = SavedLayers(AppearanceType.Outfit);
+        // Six random values all matching the reset colours is practically impossible.
+        Assert.NotEqual(new[] { (210f, 50f, 60f), (0f, 0f, 90f) }, saved.Select(c => (c.h, c.s, c.v)));
         Assert.Equal(saved[0].h, Slider("hue").value, 0.01f);
         Assert.Equal(saved[0].s, Slider("saturation").value, 0.01f);
         Assert.Equal(saved[0].v, Slider("brightness").value, 0.01f);
@@ -276,7 +280,7 @@ public class ColourTests : GameTest
         Quit();
 
         Start();
-        Assert.Equal(2f, ReadSave().activeAppearance.Single(a => a.appearanceType == AppearanceType.Head).layersHSV[0].h);
+        Assert.Equal(2f, SavedLayers(AppearanceType.Head)[0].h);
         Assert.Equal(Rgb(2, 35, 95), Sprite("round_head_skin"));
         Assert.Equal(Rgb(2, 35, 95), Find<SpriteRenderer>("BodyLayer1").color);
     }

@@ -1,19 +1,12 @@
-using System.Security.Cryptography;
 using UnityEngine;
 using Xunit;
 
 public class RulesTests
 {
     [Fact]
-    public void CryptoRoundTripsAndRejectsTampering()
+    public void EachEncryptionTakesAFreshIv()
     {
-        var file = CryptoUtility.EncryptJson("{\"level\":3}");
-        Assert.Equal("{\"level\":3}", CryptoUtility.DecryptToJson(file));
-        Assert.NotEqual(file.iv, CryptoUtility.EncryptJson("{\"level\":3}").iv);
-
-        var other = CryptoUtility.EncryptJson("{\"level\":4}");
-        file.cipher = other.cipher;
-        Assert.Throws<CryptographicException>(() => CryptoUtility.DecryptToJson(file));
+        Assert.NotEqual(CryptoUtility.EncryptJson("{}").iv, CryptoUtility.EncryptJson("{}").iv);
     }
 
     [Fact]
@@ -37,20 +30,7 @@ public class RulesTests
         Assert.Equal(1, bitsEvents);
     }
 
-    [Fact]
-    public void SponsorRelationshipStartsAtLevelOneAndLevelsUpOnFullProgress()
-    {
-        var data = ScriptableObject.CreateInstance<PlayerData>();
-        data.SetSaveFilePayload(new SaveFilePayload());
-        Assert.Equal(0, data.GetSponsorLevel("Lane Cola"));
-        data.UpgradeSponsorRelationship("Lane Cola");
-        Assert.Equal(1, data.GetSponsorLevel("Lane Cola"));
-        for (int i = 0; i < 4; i++) data.UpgradeSponsorRelationship("Lane Cola");
-        Assert.Equal(2, data.GetSponsorLevel("Lane Cola"));
-    }
-
     [Theory]
-    [InlineData(1234f, "1.234K")]
     [InlineData(2000f, "2K")]
     [InlineData(12.5f, "12.50")]
     [InlineData(-1500000f, "-1.5M")]

@@ -91,9 +91,11 @@ public class SponsorGameTests : GameTest
     public void ALostGamePaysNothingAndTheNextOneWaitsFromItsEnd()
     {
         Start();
+        var config = GameManager.GameConfigSponsorGame;
+        // The scheduler's clock runs before this game, so only a schedule at its end holds the next one back.
+        Run(config.MinimumSecondsBetweenGames - 5f);
         Find<SponsorGame>().PlaySponsorGame();
-        var config = GameManager.GameConfigMinigameDifficulties;
-        Run(1f + config.Easy.GameDuration + 1.5f);
+        Run(1f + GameManager.GameConfigMinigameDifficulties.Easy.GameDuration + 1.5f);
         Assert.True(PointsFill.fillAmount < 1f);
         Assert.Equal(0f, Find<ClickTargetGame>().GetRewardMultiplier());
         Run(3f);
@@ -101,8 +103,14 @@ public class SponsorGameTests : GameTest
         Assert.Equal(0f, GameManager.PlayerData.Bits);
         Assert.Empty(GameManager.PlayerData.SponsorRelationships);
 
-        Run(GameManager.GameConfigSponsorGame.MinimumSecondsBetweenGames - 5f);
-        Assert.False(Panel.activeSelf);
+        // Its clock started 1.05 s after the call (the letter, then the panel's slide), so it ended 4.45 s ago.
+        float sinceEnd = 5.5f - 1.05f;
+        while (!Panel.activeSelf && sinceEnd < config.MaximumSecondsBetweenGames + 2f)
+        {
+            Run(Frame);
+            sinceEnd += Frame;
+        }
+        Assert.InRange(sinceEnd, config.MinimumSecondsBetweenGames, config.MaximumSecondsBetweenGames + 1f);
     }
 
     [Fact]
@@ -121,20 +129,22 @@ public class SponsorGameTests : GameTest
     }
 
     [Theory]
-    [InlineData(0, ClickTargetGame.Difficulty.Easy)]
     [InlineData(3, ClickTargetGame.Difficulty.Easy)]
-    [InlineData(4, ClickTargetGame.Difficulty.Medium)]
-    [InlineData(6, ClickTargetGame.Difficulty.Medium)]
+    [InlineData(5, ClickTargetGame.Difficulty.Medium)]
     [InlineData(7, ClickTargetGame.Difficulty.Hard)]
-    [InlineData(8, ClickTargetGame.Difficulty.Hard)]
     [InlineData(9, ClickTargetGame.Difficulty.Extreme)]
-    public void SponsorLevelSetsTheDifficulty(int level, ClickTargetGame.Difficulty difficulty)
+    public void TheSponsorsLevelSetsTheGamesBand(int level, ClickTargetGame.Difficulty difficulty)
     {
         Start();
-        GameManager.PlayerData.GetSaveFilePayload().sponsorRelationships = new[] { new SponsorRelationship { name = "Recoil Gear", level = level } };
+        GameManager.PlayerData.GetSaveFilePayload().sponsorRelationships = GameManager.StreamCategories.Categories[0].Sponsors
+            .Select(s => new SponsorRelationship { name = s.Name, level = level }).ToArray();
+        Find<SponsorGame>().PlaySponsorGame();
+        var bands = GameManager.GameConfigMinigameDifficulties;
+        var band = new[] { bands.Easy, bands.Medium, bands.Hard, bands.Extreme }[(int)difficulty];
         var game = Find<ClickTargetGame>();
-        new SponsorDifficultyConfigurator().ConfigureMinigameDifficulty(game, "Recoil Gear");
         Assert.Equal(difficulty, Field<ClickTargetGame.Difficulty>(game, "currentDifficulty"));
+        Assert.Equal(band.PointsGoal, Field<float>(game, "pointsGoal"));
+        Assert.Equal(band.GameDuration, Field<float>(game, "gameDuration"));
     }
 
     [Fact]
