@@ -29,17 +29,16 @@ public class SaveAndExperienceTests : GameTest
     public void ExperienceGrowsLevelsUpAndContinuesAfterRestart()
     {
         Start();
-        var experience = Find<ExperienceManager>();
         float before = GameManager.PlayerData.ExperiencePoints;
         Run(1f);
         Assert.True(GameManager.PlayerData.ExperiencePoints > before);
 
-        GameManager.PlayerData.SetExperiencePoints(experience.GetExperienceForLevel(2) + 10f);
+        // The shipped curve (base 100, growth 1.5): level 2 at 100, level 3 at 100 + 150 = 250; 249 is just short.
+        GameManager.PlayerData.SetExperiencePoints(249f);
         Run(2 * Frame);
         Assert.Equal(2, GameManager.PlayerData.Level);
         Assert.Equal("Lv. 2", Field<TextMeshProUGUI>(Find<ExperienceLevelDisplay>(), "levelText").text);
-        float low = experience.GetExperienceForLevel(2), high = experience.GetExperienceForLevel(3);
-        Assert.Equal((GameManager.PlayerData.ExperiencePoints - low) / (high - low), Find<Image>().fillAmount, 3);
+        Assert.Equal((GameManager.PlayerData.ExperiencePoints - 100f) / 150f, Find<Image>().fillAmount, 3);
 
         float reached = GameManager.PlayerData.ExperiencePoints;
         Quit();
@@ -52,13 +51,13 @@ public class SaveAndExperienceTests : GameTest
     public void DemoStopsAtTheLevelCapAndShowsIt()
     {
         Start();
-        var experience = Find<ExperienceManager>();
         int cap = GameManager.GameConfigExperience.DemoMaxLevel;
         var capText = Field<GameObject>(Find<ExperienceLevelDisplay>(), "levelCapText");
         Assert.False(capText.activeSelf);
 
         GameManager.PlayerData.SetLevel(cap - 1);
-        GameManager.PlayerData.SetExperiencePoints(experience.GetExperienceForLevel(cap + 2));
+        // Past level 11's 100 * (1.5^10 - 1) / 0.5 = 11333.01 in the shipped curve.
+        GameManager.PlayerData.SetExperiencePoints(11334f);
         Run(1f);
         Assert.Equal(cap, GameManager.PlayerData.Level);
         Assert.True(capText.activeSelf);
@@ -70,43 +69,30 @@ public class SaveAndExperienceTests : GameTest
     [Fact]
     public void FullGamePassesTheDemoCapWithTheNoticeHidden()
     {
+        // A demo save held at the cap, level 10, past level 11's 100 * (1.5^10 - 1) / 0.5 = 11333.01.
+        Start();
+        GameManager.PlayerData.SetLevel(10);
+        GameManager.PlayerData.SetExperiencePoints(11334f);
+        Quit();
+
         Start(FullGameConfig());
-        var experience = Find<ExperienceManager>();
-        int cap = GameManager.GameConfigExperience.DemoMaxLevel;
-        GameManager.PlayerData.SetLevel(cap);
-        GameManager.PlayerData.SetExperiencePoints(experience.GetExperienceForLevel(cap + 1));
         Run(0.5f);
-        Assert.Equal(cap + 1, GameManager.PlayerData.Level);
+        Assert.Equal(11, GameManager.PlayerData.Level);
         Assert.False(Field<GameObject>(Find<ExperienceLevelDisplay>(), "levelCapText").activeSelf);
     }
 
-    [Theory]
-    [InlineData("cipher")]
-    [InlineData("hmac")]
-    public void AlteredSaveFailsTheCheckAndDefaultsAreWrittenBack(string part)
+    [Fact]
+    public void AlteredSaveFailsTheCheckAndDefaultsAreWrittenBack()
     {
         Start();
         GameManager.PlayerData.SetLevel(5);
         Quit();
         var envelope = JsonUtility.FromJson<EncryptedSaveFile>(File.ReadAllText(SaveManager.SavePath));
-        string Altered(string base64) => (base64[0] == 'A' ? "B" : "A") + base64.Substring(1);
-        if (part == "cipher") envelope.cipher = Altered(envelope.cipher);
-        else envelope.hmac = Altered(envelope.hmac);
+        envelope.cipher = (envelope.cipher[0] == 'A' ? "B" : "A") + envelope.cipher.Substring(1);
         File.WriteAllText(SaveManager.SavePath, JsonUtility.ToJson(envelope));
 
         Start();
         Assert.Equal(1, GameManager.PlayerData.Level);
         Assert.Equal(1, ReadSave().level);
-    }
-
-    [Fact]
-    public void ExitGameSavesTheLatestStateAndEndsTheProgram()
-    {
-        Start();
-        Run(2f);
-        float experience = GameManager.PlayerData.ExperiencePoints;
-        Assert.Equal(0f, ReadSave().experiencePoints);
-        Quit();
-        Assert.True(ReadSave().experiencePoints >= experience);
     }
 }

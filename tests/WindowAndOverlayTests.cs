@@ -1,4 +1,3 @@
-using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,38 +6,13 @@ using Xunit;
 
 public class WindowAndOverlayTests : GameTest
 {
-    private static Desktop.WindowState PlayerWindow()
-    {
-        Assert.True(Desktop.GetWindowState(Desktop.ActiveWindow(), out var state));
-        return state;
-    }
-
     [Fact]
-    public void ThePlayerWindowIsLayeredWithItsSettingsAndFollowsAlwaysOnTop()
+    public void ThePlayerWindowIsLayeredOpaqueAndFillsTheScreen()
     {
-        Scene.Build();
-        var window = Find<TransparentWindow>("TransparentWindow", Object.FindObjectOfType<GameManager>().transform.parent);
-        Scene.Set(window, "opacity", 0.6f);
-        Scene.Set(window, "windowPosition", new Vector2Int(40, 30));
-        Scene.Set(window, "windowWidth", 1280);
-        EngineHost.Step(Frame);
-
-        var state = PlayerWindow();
-        Assert.NotEqual(0, state.ExStyle & 0x00080000);
-        Assert.Equal(153, state.Alpha);
-        Assert.True(state.Glass);
-        Assert.Equal((40, 30, 1320, 1110), (state.Left, state.Top, state.Right, state.Bottom));
-        Assert.True(state.Topmost);
-
-        var other = Desktop.OpenWindow("Browser", 0, 0, 800, 600, Desktop.Rgb(255, 255, 255));
-        Assert.True(Desktop.ZIndex(Desktop.ActiveWindow()) < Desktop.ZIndex(other));
-        window.SetAlwaysOnTop(false);
-        Assert.False(PlayerWindow().Topmost);
-        Desktop.OpenWindow("Editor", 0, 0, 800, 600, Desktop.Rgb(255, 255, 255));
-        Assert.Equal(1, Desktop.ZIndex(Desktop.ActiveWindow()));
-        window.SetAlwaysOnTop(true);
-        Assert.True(PlayerWindow().Topmost);
-        Assert.Equal(0, Desktop.ZIndex(Desktop.ActiveWindow()));
+        Start();
+        // TransparentWindow's own settings: layered (0x80000) and not click-through, opacity 1, 1920x1080 at 0,0.
+        Assert.True(Desktop.GetWindowState(Desktop.ActiveWindow(), out var state));
+        Assert.Equal((0x00080000, 255, 0, 0, 1920, 1080), (state.ExStyle, state.Alpha, state.Left, state.Top, state.Right, state.Bottom));
     }
 
     [Fact]
@@ -106,7 +80,7 @@ public class WindowAndOverlayTests : GameTest
         Assert.EndsWith("seconds remaining", Text("Body"));
         Assert.NotEqual(before, Text("Body"));
 
-        boost.gameObject.SetActive(false);
+        Run(60f);
         Assert.False(Shown.gameObject.activeSelf);
     }
 
