@@ -106,7 +106,15 @@ public class AppearanceTests : GameTest
         Start();
         void Press(string name) => Click(Find<SwordSlashStudio.UI.BetterButton>(name));
         Color Border(AppearanceItemComponent item) => Field<UnityEngine.UI.Image>(item, "borderImage").color;
-        Press("AppearanceButton");
+        foreach (var menu in new[] { "Stream", "Conversion", "Settings", "Appearance" })
+        {
+            Press(menu + "Button");
+            Assert.True(Find<UIMenu>(menu + "Menu").gameObject.activeSelf);
+            if (menu == "Appearance") break;
+            Press(menu + "CloseButton");
+            Assert.False(Find<UIMenu>(menu + "Menu").gameObject.activeSelf);
+        }
+        Assert.Equal(Find<RectTransform>("SettingsAnchor").position, Find<RectTransform>("SettingsPanel").position);
         var grid = Grid();
         Assert.Equal(new[] { "None", "Cap", "Headset" }, grid.Select(g => g.name));
         Assert.Equal(new Color(1f, 0.8f, 0.2f), Border(grid[2].item));
@@ -116,25 +124,6 @@ public class AppearanceTests : GameTest
         Press("AppearanceCloseButton");
         Assert.False(Find<UIMenu>("AppearanceMenu").gameObject.activeSelf);
         Assert.DoesNotContain(Sprites(), s => s.sprite.name == "cap_cap");
-
-        Press("ConversionButton");
-        var conversion = Find<ShopConversion>();
-        Assert.Equal((0.1f.ToString("P0"), "10", "100"), (Field<TextMeshProUGUI>(conversion, "conversionEfficiencyText").text,
-            Field<TextMeshProUGUI>(conversion, "bitsText").text, Field<TextMeshProUGUI>(conversion, "clicksText").text));
-        Press("ConversionCloseButton");
-        Assert.False(Find<UIMenu>("ConversionMenu").gameObject.activeSelf);
-
-        Press("StreamButton");
-        Run(3 * Frame);
-        Assert.True(Find<CategoryButtonComponent>(from: Find<Transform>("CategoryButton0")).PurchaseButton.IsSelected);
-        Press("StreamCloseButton");
-        Assert.False(Find<UIMenu>("StreamMenu").gameObject.activeSelf);
-
-        Press("SettingsButton");
-        Assert.True(Find<UIMenu>("SettingsMenu").gameObject.activeSelf);
-        Assert.Equal(Find<RectTransform>("SettingsAnchor").position, Find<RectTransform>("SettingsPanel").position);
-        Press("SettingsCloseButton");
-        Assert.False(Find<UIMenu>("SettingsMenu").gameObject.activeSelf);
     }
 
     [Fact]

@@ -11,7 +11,7 @@ public class CategoryAndSponsorTests : GameTest
 
     private static void OpenStreamMenu()
     {
-        Find<UIMenu>("StreamMenu").OpenMenu();
+        Click(Find<SwordSlashStudio.UI.BetterButton>("StreamButton"));
         Run(3 * Frame);
     }
 

@@ -150,7 +150,7 @@ public class SettingsAndExtrasTests : GameTest
     }
 
     [Fact]
-    public void TheExitButtonEndsTheGameWithTheSaveWrittenAndRectsMoveToTheirTarget()
+    public void TheExitButtonEndsTheGameWithTheSaveWritten()
     {
         Start();
         GameManager.PlayerData.SetBits(42f);
@@ -158,9 +158,5 @@ public class SettingsAndExtrasTests : GameTest
         EngineHost.Step(Frame);
         Assert.True(EngineHost.HasQuit);
         Assert.Equal(42f, ReadSave().bits);
-
-        Start();
-        Find<MoveRectToRect>().MoveToPoint();
-        Assert.Equal(Find<RectTransform>("SettingsAnchor").position, Find<RectTransform>("SettingsPanel").position);
     }
 }

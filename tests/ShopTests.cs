@@ -105,8 +105,7 @@ public class ShopTests : GameTest
     public void ConversionMenuShowsCostsAndConvertsBothWays()
     {
         Start();
-        var menu = Find<UIMenu>("ConversionMenu");
-        menu.OpenMenu();
+        Click(Find<SwordSlashStudio.UI.BetterButton>("ConversionButton"));
         var conversion = Find<ShopConversion>();
         Assert.Equal(0.1f.ToString("P0"), Field<TextMeshProUGUI>(conversion, "conversionEfficiencyText").text);
         Assert.Equal("10", Field<TextMeshProUGUI>(conversion, "bitsText").text);

@@ -7,12 +7,12 @@ using Xunit;
 public class WindowAndOverlayTests : GameTest
 {
     [Fact]
-    public void ThePlayerWindowIsLayeredOpaqueAndFillsTheScreen()
+    public void ThePlayerWindowTurnsToGlassIsLayeredAndFillsTheScreen()
     {
         Start();
-        // TransparentWindow's own settings: layered (0x80000) and not click-through, opacity 1, 1920x1080 at 0,0.
+        // TransparentWindow's own settings: glass, layered (0x80000) and not click-through, opacity 1, 1920x1080 at 0,0.
         Assert.True(Desktop.GetWindowState(Desktop.ActiveWindow(), out var state));
-        Assert.Equal((0x00080000, 255, 0, 0, 1920, 1080), (state.ExStyle, state.Alpha, state.Left, state.Top, state.Right, state.Bottom));
+        Assert.Equal((true, 0x00080000, 255, 0, 0, 1920, 1080), (state.Glass, state.ExStyle, state.Alpha, state.Left, state.Top, state.Right, state.Bottom));
     }
 
     [Fact]
@@ -121,7 +121,7 @@ public class WindowAndOverlayTests : GameTest
     }
 
     [Fact]
-    public void PupilsFollowASlowMouseWithinTheirReach()
+    public void PupilsFollowASlowMouseWithinTheirReachAndSettleOnIt()
     {
         Start();
         var pupils = Find<Transform>("PupilsBone");
@@ -137,6 +137,13 @@ public class WindowAndOverlayTests : GameTest
         Run(0.5f);
         Assert.Equal(0f, pupils.localPosition.x, 4);
         Assert.Equal(0.2f, pupils.localPosition.y, 4);
+
+        // A mouse resting within reach: the pupils settle on it.
+        Input.mousePosition = new Vector3(960f + 0.1f * 108f, 540f);
+        Run(0.5f);
+        Assert.Equal(0.1f, pupils.localPosition.x, 4);
+        Run(Frame);
+        Assert.Equal(0.1f, pupils.localPosition.x, 4);
     }
 
     [Fact]
@@ -149,17 +156,5 @@ public class WindowAndOverlayTests : GameTest
         Find<Tooltip>(from: Find<Transform>("EquipmentSlot1")).OnPointerEnter(new PointerEventData(null));
         monitor.gameObject.SetActive(false);
         Assert.True(Shown.gameObject.activeSelf);
-    }
-
-    [Fact]
-    public void PupilsSettleOnAMouseResting()
-    {
-        Start();
-        var pupils = Find<Transform>("PupilsBone");
-        Input.mousePosition = new Vector3(960f + 0.1f * 108f, 540f);
-        Run(0.5f);
-        Assert.Equal(0.1f, pupils.localPosition.x, 4);
-        Run(Frame);
-        Assert.Equal(0.1f, pupils.localPosition.x, 4);
     }
 }
