@@ -437,7 +437,7 @@ public class AutoPlayer : MonoBehaviour
     }
 
     /// <summary>
-    /// Checks whether the next SPONSOR CATEGORY is affordable.
+    /// Buys the next SPONSOR CATEGORY when it is affordable.
     /// </summary>
     private void TryUnlockNextCategory()
     {
@@ -447,7 +447,10 @@ public class AutoPlayer : MonoBehaviour
         if (currentUnlocked >= 6) return; // Max 6 categories
 
         float costForNext = GetCategoryUnlockCost(currentUnlocked);
-        Currency.CanAffordBits(costForNext);
+        if (!Currency.CanAffordBits(costForNext)) return;
+
+        categorySelection.PurchaseCategory(currentUnlocked);
+        categoriesUnlocked++;
     }
 
     private float GetCategoryUnlockCost(int categoryIndex)

@@ -164,7 +164,7 @@ public class StreamCategorySelection : MonoBehaviour
         PurchaseCategory(categoryIndex);
     }
     
-    private void PurchaseCategory(int categoryIndex)
+    public void PurchaseCategory(int categoryIndex)
     {
         // Check if we have enough Bits to purchase the category
         if (categoryIndex < 0 || categoryIndex >= streamCategories.Categories.Length) return;

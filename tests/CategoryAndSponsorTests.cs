@@ -73,6 +73,21 @@ public class CategoryAndSponsorTests : GameTest
     }
 
     [Fact]
+    public void TheAutoPlayerBuysTheNextCategoryOnceItCanPay()
+    {
+        Start(autoplay: true);
+        GameManager.PlayerData.SetBits(199f);
+        Run(0.6f);
+        Assert.Equal(new[] { "FPS" }, GameManager.PlayerData.UnlockedStreamCategories);
+
+        GameManager.PlayerData.SetBits(200f);
+        Run(0.6f);
+        Assert.Equal(new[] { "FPS", "MOBA" }, GameManager.PlayerData.UnlockedStreamCategories);
+        Assert.Equal(0f, GameManager.PlayerData.Bits);
+        Assert.False(Category(1).CostContent.activeSelf);
+    }
+
+    [Fact]
     public void SponsorSlotsShowRelationshipsInCategoryOrderAndUpgradeWithClicks()
     {
         StartFrom(save => save.sponsorRelationships = new[]
