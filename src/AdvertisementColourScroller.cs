@@ -72,7 +72,7 @@ public class AdvertisementColourScroller : MonoBehaviour
         [HideInInspector] public AppearanceType expectedType;
 
         /// <summary>
-        /// The removal path ignores this value and uses the fixed index passed to ProcessSlot.
+        /// ProcessSlot ignores this value and uses the fixed index passed to it for each slot.
         /// </summary>
         [Tooltip("Slot index for this appearance (0-2 for multi-slot types)")]
         [HideInInspector] public int slotIndex;
@@ -333,7 +333,7 @@ public class AdvertisementColourScroller : MonoBehaviour
         {
             appearanceType = slot.item.Appearance.type,
             appearanceName = slot.item.Appearance.name,
-            slotIndex = slot.slotIndex,
+            slotIndex = defaultSlotIndex,
             layersHSV = layersHSV
         };
 

@@ -78,6 +78,7 @@ public class AppearanceItemComponent : MonoBehaviour
     /// <param name="noneIcon">The icon sprite to display for the none option</param>
     public void ConfigureNoneAppearance(Sprite noneIcon)
     {
+        appearanceName = "None";
         isUnlocked = true;
 
         icon.sprite = noneIcon;

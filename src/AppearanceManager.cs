@@ -66,10 +66,13 @@ public class AppearanceManager : MonoBehaviour
         int slotIndex = savedAppearance.slotIndex;
         var key = (type, slotIndex);
         
-        // Same appearance already active: only the colors may have changed
+        // Same appearance already active and saved: only the colors may have changed. A previewed
+        // item being committed takes the full path below, so the saved map gets it.
         if (activeAppearanceDict.TryGetValue(key, out var currentActive) &&
             currentActive.appearanceName == savedAppearance.appearanceName &&
-            currentActive.slotIndex == savedAppearance.slotIndex)
+            currentActive.slotIndex == savedAppearance.slotIndex &&
+            savedAppearanceDict.TryGetValue(key, out var currentSaved) &&
+            currentSaved.appearanceName == savedAppearance.appearanceName)
         {
             // Exact float comparison; any difference at all counts as a change.
             if (AreColorsEqual(currentActive.layersHSV, savedAppearance.layersHSV))
@@ -326,11 +329,12 @@ public class AppearanceManager : MonoBehaviour
         activeAppearanceDict[key] = appearance;
         
         // Also update the saved dictionary without triggering events
-        if (savedAppearanceDict.ContainsKey(key))
+        if (savedAppearanceDict.TryGetValue(key, out var saved))
         {
-            // Copies the whole active entry, so if it holds a preview the saved map takes that
-            // item name as well. No entry is added when saved has none.
-            savedAppearanceDict[key] = appearance;
+            // Only the colours are copied, so a preview in the active entry is not committed. No
+            // entry is added when saved has none.
+            saved.layersHSV = colors;
+            savedAppearanceDict[key] = saved;
         }
     }
     

@@ -124,7 +124,7 @@ public class ApplyAppearance
         else
         {
             // Fallback for reset/defaults when not found in Items list
-            SavedAppearance? currentActive = appearanceManager.GetActiveAppearance(activeType, 0);
+            SavedAppearance? currentActive = appearanceManager.GetActiveAppearance(activeType, slotIndex);
             HSV[] fallbackHSV = currentActive.HasValue ? currentActive.Value.layersHSV : null;
 
             SavedAppearance savedAppearance = new SavedAppearance
@@ -163,7 +163,7 @@ public class ApplyAppearance
         }
         else
         {
-            SavedAppearance? currentActive = appearanceManager.GetActiveAppearance(activeType, 0);
+            SavedAppearance? currentActive = appearanceManager.GetActiveAppearance(activeType, slotIndex);
             HSV[] fallbackHSV = currentActive.HasValue ? currentActive.Value.layersHSV : null;
 
             SavedAppearance previewAppearance = new SavedAppearance

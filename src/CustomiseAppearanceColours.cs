@@ -131,6 +131,7 @@ public class CustomiseAppearanceColours
     isUpdatingColour = true;
     colourSelectionSpectrum.SetColour(hue, saturation, brightness);
     colourSelectionHSV.SetColour(hue, saturation, brightness);
+    colourSelectionHex.SetColor(hue, saturation, brightness);
     isUpdatingColour = false;
 
     OnAnyColourChanged(hue, saturation, brightness);
@@ -151,11 +152,13 @@ public class CustomiseAppearanceColours
 
   /// <summary>
   /// Slider and spectrum drags go to the undo history only when the drag completes, so one drag is
-  /// one undo step. Hex, dropper and swatch picks record immediately. Picking from history records
-  /// nothing.
+  /// one undo step. The drag's last change may have fallen inside the throttle window, so the
+  /// final colour is applied first. Hex, dropper and swatch picks record immediately. Picking from
+  /// history records nothing.
   /// </summary>
   private void OnSpectrumColourChangeComplete(float hue, float saturation, float brightness)
   {
+    ApplyColourChanges(new HSV(hue * 360f, saturation * 100f, brightness * 100f));
     RecordCurrentColorToHistory();
   }
 
@@ -173,13 +176,17 @@ public class CustomiseAppearanceColours
 
   private void OnHSVColourChangeComplete(float hue, float saturation, float brightness)
   {
+    ApplyColourChanges(new HSV(hue * 360f, saturation * 100f, brightness * 100f));
     RecordCurrentColorToHistory();
   }
 
   private void RecordCurrentColorToHistory()
   {
-    // Reads the live applied entry, so this must run after OnAnyColourChanged has written it.
-    HSV[] appliedColours = customiseColour.AppliedLayerColours;
+    // Reads the live applied entry (the head's colours in skin mode), so this must run after the
+    // colour has been written.
+    HSV[] appliedColours = isSkinColourMode
+      ? customiseColour.AppearanceManager.GetActiveAppearance(AppearanceType.Head, 0)?.layersHSV
+      : customiseColour.AppliedLayerColours;
     if (appliedColours != null && activeLayerIndex < appliedColours.Length)
     {
       colourSelectionHistory.RecordColorChange(appliedColours[activeLayerIndex]);

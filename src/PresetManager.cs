@@ -290,6 +290,15 @@ public class PresetManager : MonoBehaviour
             previewQueue.Enqueue(new PreviewGenerationRequest { preset = savedPreset, item = null });
         }
 
+        // An overwritten preset's old preview is dropped from disk and the cache, so its rebuilt
+        // row does not show it and queues its own request.
+        previewGenerator.DeletePreview(presetName);
+        if (previewCache.TryGetValue(presetName, out Texture2D oldPreview))
+        {
+            Destroy(oldPreview);
+            previewCache.Remove(presetName);
+        }
+
         SpawnPresetItems();
     }
 
@@ -302,6 +311,8 @@ public class PresetManager : MonoBehaviour
             {
                 if (previewCache.ContainsKey(preset.presetName))
                 {
+                    // The replaced texture is not freed by the dictionary, so it is destroyed here.
+                    Destroy(previewCache[preset.presetName]);
                     previewCache[preset.presetName] = texture;
                 }
                 else

@@ -143,6 +143,7 @@ public class SaveVerifier : MonoBehaviour
                 else
                 {
                     Debug.LogWarning($"SaveVerifier: No default appearance found for type '{savedAppearance.appearanceType}' slot {savedAppearance.slotIndex}. Skipping.");
+                    hasModifications = true;
                 }
             }
         }

@@ -570,15 +570,12 @@ public class SetAppearanceSprites
             }
         }
 
-        // Types newly masked by this slot are re-enabled, since an earlier orphan pass may have
-        // hidden them.
+        // Types masked by this slot are re-enabled, since its unload or an earlier orphan pass may
+        // have hidden them.
         foreach (var currentType in currentMaskedTypes)
         {
-            if (!previousTypes.Contains(currentType))
-            {
-                Debug.Log($"[SetAppearanceSprites] {cacheKey.Item1} now masks {currentType} (restored mask source). Showing {currentType}.");
-                ShowAppearanceType(currentType);
-            }
+            Debug.Log($"[SetAppearanceSprites] {cacheKey.Item1} now masks {currentType} (restored mask source). Showing {currentType}.");
+            ShowAppearanceType(currentType);
         }
 
         // Dropped after one comparison so a later spawn in this slot does not replay the same
@@ -672,17 +669,15 @@ public class SetAppearanceSprites
         {
             // Store the masked types before clearing them
             previousMasks[key] = new List<AppearanceType>(maskedTypes);
+            // Removed before the clears run, so IsStillMaskedByOtherAppearances finds only other
+            // sources and a type no longer masked is shown or hidden at once.
+            activeMasks.Remove(key);
 
             // Clear masks from the appearance types this appearance was masking
             foreach (AppearanceType maskedType in maskedTypes)
             {
-                // activeMasks still holds this key while these clears run.
-                // IsStillMaskedByOtherAppearances therefore finds this source's own entry and
-                // leaves renderer visibility unchanged. Visibility is settled by the orphan check
-                // when the slot is next spawned.
                 ClearMasksForAppearanceType(maskedType);
             }
-            activeMasks.Remove(key);
         }
 
         if (appearanceMapping.TryGetValue(key, out var cache))
@@ -870,16 +865,16 @@ public class SetAppearanceSprites
 
             // Get rendering layers for both Left and Right pupils
             int leftPupilSortingLayerID = SortingLayer.NameToID(GetSortingLayerNameForType(AppearanceType.LeftPupil, 0));
-            // One mask range covers both pupils: from just below LeftPupil (4999) to the top of
-            // RightPupil's block (6999). Both ends use LeftPupil's sorting layer, so this assumes
-            // both pupils share that layer.
+            int rightPupilSortingLayerID = SortingLayer.NameToID(GetSortingLayerNameForType(AppearanceType.RightPupil, 0));
+            // One mask range covers both pupils: from just below LeftPupil (4999) on its layer to
+            // the top of RightPupil's block (6999) on the right pupil's layer.
             int leftPupilSortingOrder = GetSortingOrderOffset(AppearanceType.LeftPupil, 0) - 1; // One sorting order behind left pupil
             int rightPupilSortingOrder = GetSortingOrderOffset(AppearanceType.RightPupil, 0) + 999; // Top of the right pupil's sorting range
 
             maskComponent.isCustomRangeActive = true;
 
             // Set the unified mask range from just behind left pupil to the top of the right pupil's range
-            maskComponent.frontSortingLayerID = leftPupilSortingLayerID;
+            maskComponent.frontSortingLayerID = rightPupilSortingLayerID;
             maskComponent.frontSortingOrder = rightPupilSortingOrder;
             maskComponent.backSortingLayerID = leftPupilSortingLayerID;
             maskComponent.backSortingOrder = leftPupilSortingOrder;

@@ -94,7 +94,9 @@ public class AppearanceTests : GameTest
         Assert.Equal(11000, Sprite("headset_band").sortingOrder);
         Assert.Equal("Accessory", Sprite("headset_band").sortingLayerName);
 
-        Assert.NotNull(Sprite("wide_eyes_white").GetComponent<SpriteMask>());
+        var mask = Sprite("wide_eyes_white").GetComponent<SpriteMask>();
+        Assert.Equal((SortingLayer.NameToID(Sprite("left_round_pupil").sortingLayerName), SortingLayer.NameToID(Sprite("right_round_pupil").sortingLayerName)),
+            (mask.backSortingLayerID, mask.frontSortingLayerID));
         Assert.Equal(SpriteMaskInteraction.VisibleInsideMask, Sprite("left_round_pupil").maskInteraction);
         Assert.Equal(SpriteMaskInteraction.VisibleInsideMask, Sprite("right_round_pupil").maskInteraction);
         Assert.Equal(SpriteMaskInteraction.None, Sprite("hoodie_body").maskInteraction);

@@ -164,6 +164,17 @@ public class ColourTests : GameTest
         Assert.Equal(Rgb(20, 35, 95), Sprite("round_head_skin"));
         Assert.Equal(Rgb(20, 35, 95), Find<SpriteRenderer>("BodyLayer1").color);
         Assert.Equal(Rgb(15, 45, 75), Find<SpriteRenderer>("BodyLayer2").color);
+
+        // A drag's last change inside the throttle window is applied on release, and recorded.
+        Slider("hue").value = 40f;
+        Slider("hue").value = 50f;
+        Slider("hue").GetComponent<EventTrigger>().OnPointerUp(new PointerEventData(null));
+        Run(Frame);
+        Assert.Equal(Rgb(50, 35, 95), Sprite("round_head_skin"));
+        Click(Find<BetterButton>("Undo"));
+        Run(Frame);
+        Click(Find<BetterButton>("Redo"));
+        Assert.Equal(Rgb(50, 35, 95), Sprite("round_head_skin"));
     }
 
     [Fact]

@@ -83,11 +83,15 @@ public class PresetTests : GameTest
         Click(Item("Empty Slot").SaveButton);
         Assert.Equal(6, ReadSave().appearancePresets.Length);
 
-        GameManager.PlayerData.UpdateActiveAppearance(new SavedAppearance { appearanceType = AppearanceType.Outfit, appearanceName = "Jersey" });
+        Run(20 * Frame);
+        var preview = Item("C").PreviewImage.sprite.texture;
+        GameManager.PlayerData.UpdateActiveAppearance(new SavedAppearance { appearanceType = AppearanceType.Outfit, appearanceName = "Jersey", layersHSV = new HSV[0] });
         Click(Item("C").SaveButton);
         var c = ReadSave().appearancePresets.Single(p => p.presetName == "C");
         Assert.Equal("Jersey", c.appearances.Single(a => a.appearanceType == AppearanceType.Outfit).appearanceName);
         Assert.Equal(6, ReadSave().appearancePresets.Length);
+        Run(10 * Frame);
+        Assert.NotSame(preview, Item("C").PreviewImage.sprite.texture);
     }
 
     [Fact]

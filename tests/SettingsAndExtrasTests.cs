@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using SwordSlashStudio.UI;
 using TMPro;
 using UnityEngine;
@@ -134,6 +135,14 @@ public class SettingsAndExtrasTests : GameTest
     public void TheAdvertisementShowsItsSchemesInTurnWithoutSaving()
     {
         Start(advertise: true);
+        var schemes = Field<AdvertisementColourScroller.AppearanceScheme[]>(Find<AdvertisementColourScroller>(), "appearanceSchemes");
+        schemes[1].eyes = default;
+        schemes[1].accessory2 = new AdvertisementColourScroller.SlotAppearance
+        {
+            item = Resources.Load<AppearanceItemData>("Appearance/Accessory/Cap"),
+            colors = new[] { new AdvertisementColourScroller.LabeledColor { color = Color.red } }
+        };
+        bool PupilsShown() => CharacterSprites().Where(s => s.sprite.name.EndsWith("_pupil")).All(s => s.enabled);
         Assert.Contains(SpriteNames(), name => name == "jersey_body");
         Assert.Equal("Hoodie", System.Array.Find(ReadSave().activeAppearance, a => a.appearanceType == AppearanceType.Outfit).appearanceName);
         Color.RGBToHSV(new Color(0.96f, 0.8f, 0.66f), out float h, out float s, out float v);
@@ -143,8 +152,12 @@ public class SettingsAndExtrasTests : GameTest
         Assert.Contains(SpriteNames(), name => name == "jersey_body");
         Run(1f);
         Assert.Contains(SpriteNames(), name => name == "hoodie_body");
+        Assert.Contains("headset_band", SpriteNames());
+        Assert.Contains("cap_cap", SpriteNames());
+        Assert.False(PupilsShown());
         Run(1f);
         Assert.Contains(SpriteNames(), name => name == "tuxedo_body");
+        Assert.True(PupilsShown());
         Run(1f);
         Assert.Contains(SpriteNames(), name => name == "jersey_body");
     }
