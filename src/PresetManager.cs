@@ -288,15 +288,15 @@ public class PresetManager : MonoBehaviour
             // Queued without an item because the grid is rebuilt below. A rebuilt item whose
             // preview is neither cached nor on disk queues its own request.
             previewQueue.Enqueue(new PreviewGenerationRequest { preset = savedPreset, item = null });
-        }
 
-        // An overwritten preset's old preview is dropped from disk and the cache, so its rebuilt
-        // row does not show it and queues its own request.
-        previewGenerator.DeletePreview(presetName);
-        if (previewCache.TryGetValue(presetName, out Texture2D oldPreview))
-        {
-            Destroy(oldPreview);
-            previewCache.Remove(presetName);
+            // An overwritten preset's old preview is dropped from disk and the cache, so its
+            // rebuilt row does not show it and queues its own request.
+            previewGenerator.DeletePreview(presetName);
+            if (previewCache.TryGetValue(presetName, out Texture2D oldPreview))
+            {
+                Destroy(oldPreview);
+                previewCache.Remove(presetName);
+            }
         }
 
         SpawnPresetItems();
