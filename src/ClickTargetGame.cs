@@ -78,8 +78,9 @@ public void StartGame()
     // at once.
     StopAllCoroutines();
     
-    // Snaps the panel down first so the slide-up always starts from the hidden spot, even if a
-    // hide was mid-way.
+    // Stops an earlier slide and its delayed deactivation, then snaps the panel down so the
+    // slide-up always starts from the hidden spot, even if a hide was mid-way.
+    Tween.StopAll(gamePanel);
     MovePanelInstantly(panelHiddenPosition);
 
     ShowGamePanel();
@@ -317,7 +318,7 @@ if (didWin && pointsGoal > 0)
     private void HideGamePanel()
     {
         Tween.UIAnchoredPosition(gamePanel, panelHiddenPosition, panelTweenDuration, Ease.InCubic);
-        Tween.Delay(panelTweenDuration, onComplete: () =>
+        Tween.Delay(gamePanel, panelTweenDuration, onComplete: () =>
             gamePanel.gameObject.SetActive(false)
         );
     }

@@ -220,7 +220,9 @@ public class PortraitTintController : MonoBehaviour
             colorTween.Stop();
         }
 
-        colorTween = Tween.Color(portrait, targetColor, tintTransitionDuration);
+        // Ends on the current tint and opacity, so an opacity set while it runs is not lost to the
+        // alpha it captured.
+        colorTween = Tween.Color(portrait, targetColor, tintTransitionDuration).OnComplete(ApplyCurrentColor);
     }
 
     void OnDestroy()

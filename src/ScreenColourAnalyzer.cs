@@ -342,7 +342,8 @@ public class ScreenColourAnalyzer : MonoBehaviour
             int offsetY = Mathf.RoundToInt(Mathf.Sin(angleRad) * scaledRadius);
 
             int sampleX = screenX + offsetX;
-            int sampleY = screenY + offsetY;
+            // Desktop y grows downward, so the sine is subtracted to put 90° above the character.
+            int sampleY = screenY - offsetY;
 
             sampleScreenPositions[i] = new Vector2Int(sampleX, sampleY);
 

@@ -148,6 +148,7 @@ public class VideoDetectionDimmer : MonoBehaviour
         {
             // Game not on any monitor, no dimming needed
             activityDetection.SetVideoActivity(false);
+            videoDetected = false;
             return;
         }
         

@@ -29,6 +29,14 @@ public class DesktopTests : GameTest
         var video = Desktop.OpenWindow("Lofi mix - YouTube", 100, 100, 800, 600, Desktop.Rgb(10, 10, 10));
         Run(1f + Frame);
         Assert.True(Activity.IsVideoActive);
+        // With the canvas briefly gone the game's monitor is unknown; the video counts again once it is back.
+        var canvas = Find<Canvas>().gameObject;
+        canvas.SetActive(false);
+        Run(1f + Frame);
+        Assert.False(Activity.IsVideoActive);
+        canvas.SetActive(true);
+        Run(1f + Frame);
+        Assert.True(Activity.IsVideoActive);
         Desktop.CloseWindow(video);
         Run(1f + Frame);
         Assert.False(Activity.IsVideoActive);
@@ -85,15 +93,17 @@ public class DesktopTests : GameTest
     }
 
     [Fact]
-    public void TheRingSkipsTheSectorBelowTheCharacter()
+    public void TheRingSkipsTheSectorAboveTheCharacter()
     {
         StartWithRing();
         Desktop.SetBackground(Desktop.Rgb(0, 0, 0));
-        Desktop.OpenWindow("Taskbar", CharacterX - 20, CharacterY + 90, 40, 20, Desktop.Rgb(0, 0, 255));
+        Desktop.OpenWindow("Shelf", CharacterX - 20, CharacterY - 110, 40, 20, Desktop.Rgb(0, 0, 255));
+        Desktop.OpenWindow("Taskbar", CharacterX - 20, CharacterY + 90, 40, 20, Desktop.Rgb(255, 0, 0));
         Desktop.OpenWindow("Chat", CharacterX + 90, CharacterY - 10, 20, 20, Desktop.Rgb(0, 255, 0));
         Run(0.5f);
         int sampled = Analyzer.SampledColors.Length - Array.FindAll(Analyzer.SampledColors, c => c == Color.gray).Length;
         Assert.Equal(0f, Analyzer.AverageColor.b);
+        Assert.Equal(1f / sampled, Analyzer.AverageColor.r, 4);
         Assert.Equal(1f / sampled, Analyzer.AverageColor.g, 4);
     }
 

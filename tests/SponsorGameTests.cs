@@ -114,6 +114,20 @@ public class SponsorGameTests : GameTest
     }
 
     [Fact]
+    public void AGameRestartedAsTheLastOneEndsKeepsItsPanelUp()
+    {
+        Start();
+        var game = Find<ClickTargetGame>();
+        Find<SponsorGame>().PlaySponsorGame();
+        Run(1.5f);
+        WinByClicking();
+        game.onGameEnd += won => game.StartGame();
+        Run(2f);
+        Assert.True(Panel.activeSelf);
+        Assert.Equal(new Vector2(0f, -300f), ((RectTransform)Panel.transform).anchoredPosition);
+    }
+
+    [Fact]
     public void DisabledGamesDoNotStartAndSilencedNotificationsDoNotPlay()
     {
         Start();
