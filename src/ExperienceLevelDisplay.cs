@@ -23,8 +23,8 @@ public class ExperienceLevelDisplay : MonoBehaviour
     {
         levelText.text = $"Lv. {playerData.Level}";
 
-        // Outside the demo the cap notice is always hidden. In the demo it is switched on once the
-        // level reaches DemoMaxLevel.
+        // Outside the demo the cap notice is always hidden. In the demo it is shown while the level
+        // is at or above DemoMaxLevel.
         if (GameManager.IsDemoVersion == false)
         {
             levelCapText.SetActive(false);
@@ -34,6 +34,10 @@ public class ExperienceLevelDisplay : MonoBehaviour
         if (playerData.Level >= experienceConfig.DemoMaxLevel)
         {
             levelCapText.SetActive(true);
+        }
+        else
+        {
+            levelCapText.SetActive(false);
         }
     }
 }

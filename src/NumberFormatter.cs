@@ -27,26 +27,26 @@ public static class NumberFormatter
         if (number < 1000000)
         {
             float result = number / 1000f;
-            return result.ToString("F3").TrimEnd('0').TrimEnd('.') + "K";
+            return result.ToString("F3").TrimEnd('0').TrimEnd('.', ',') + "K";
         }
         
         // 1,000,000 to 999,999,999
         if (number < 1000000000)
         {
             float result = number / 1000000f;
-            return result.ToString("F3").TrimEnd('0').TrimEnd('.') + "M";
+            return result.ToString("F3").TrimEnd('0').TrimEnd('.', ',') + "M";
         }
         
         // 1,000,000,000 to 999,999,999,999
         if (number < 1000000000000)
         {
             float result = number / 1000000000f;
-            return result.ToString("F3").TrimEnd('0').TrimEnd('.') + "B";
+            return result.ToString("F3").TrimEnd('0').TrimEnd('.', ',') + "B";
         }
         
         // 1,000,000,000,000+
         float result2 = number / 1000000000000f;
-        return result2.ToString("F3").TrimEnd('0').TrimEnd('.') + "T";
+        return result2.ToString("F3").TrimEnd('0').TrimEnd('.', ',') + "T";
     }
     
     // Overload for integers

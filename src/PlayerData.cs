@@ -469,10 +469,10 @@ public class PlayerData : ScriptableObject
             // Update the relationship
             SponsorRelationship updatedRelationship = relationships[relationshipIndex];
             updatedRelationship.progress += progressAmount;
-            if (updatedRelationship.progress >= 1)
+            while (updatedRelationship.progress >= 1)
             {
                 updatedRelationship.level++;
-                updatedRelationship.progress = 0;
+                updatedRelationship.progress -= 1;
             }
             relationships[relationshipIndex] = updatedRelationship;
         }

@@ -27,6 +27,12 @@ public class ShopBoost : MonoBehaviour
         BoostManager.OnBoostExpired += UpdateButtonStates;
     }
 
+    private void OnDestroy()
+    {
+        BoostManager.OnBoostApplied -= UpdateButtonStates;
+        BoostManager.OnBoostExpired -= UpdateButtonStates;
+    }
+
     private void RecordBoostCosts()
     {
         boostCosts[0] = gameConfigBoost.OverclockBoostCost;

@@ -22,6 +22,11 @@ public class SponsorManager : MonoBehaviour
         playerData.OnStreamCategoryChanged += NotifySponsorsUpdated;
     }
 
+    private void OnDestroy()
+    {
+        playerData.OnStreamCategoryChanged -= NotifySponsorsUpdated;
+    }
+
     public void NotifySponsorsUpdated()
     {
         OnSponsorsUpdated?.Invoke();

@@ -57,6 +57,12 @@ public class TooltipDisplayer : MonoBehaviour
         {
             windowManager.OnWindowScaleChanged -= HandleWindowScaleChanged;
         }
+
+        foreach (var tooltip in FindObjectsByType<Tooltip>(FindObjectsInactive.Include, FindObjectsSortMode.None))
+        {
+            tooltip.OnTooltipShow -= HandleTooltipHover;
+            tooltip.OnTooltipHide -= HandleTooltipUnhover;
+        }
     }
 
     private void HandleWindowScaleChanged(float scale)

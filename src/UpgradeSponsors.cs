@@ -214,6 +214,7 @@ public class UpgradeSponsors : MonoBehaviour
         if (upgradeButtonHandlers == null || slotIndex >= upgradeButtonHandlers.Length) return;
         if (upgradeButtonHandlers[slotIndex] == null) return;
 
+        sponsorUpgradeComponents[slotIndex].PurchaseButton.UnbindOnPress(upgradeButtonHandlers[slotIndex]);
         upgradeButtonHandlers[slotIndex] = null;
     }
 
