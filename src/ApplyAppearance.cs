@@ -44,9 +44,7 @@ public class ApplyAppearance
         {
             if (itemComponent != null && itemComponent.Button != null)
             {
-                // Use local capture for lambda
-                AppearanceItemComponent currentComponent = itemComponent; 
-                itemComponent.Button.BindOnSelect(() => OnAppearanceItemClicked(currentComponent));
+                itemComponent.Button.BindOnSelect(() => OnAppearanceItemClicked(itemComponent));
             }
         }
     }
