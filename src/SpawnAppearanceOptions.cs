@@ -137,12 +137,12 @@ public class SpawnAppearanceOptions
         int appearanceCount = filteredAppearances.Count;
         
         // These categories can be left empty, so they get an extra "none" entry at index 0.
-        bool bHairOrAccessoryType = (appearanceType == AppearanceType.HairFront || 
-                                     appearanceType == AppearanceType.HairBack ||
-                                     appearanceType == AppearanceType.Accessory ||
-                                     appearanceType == AppearanceType.FaceFeature);
+        bool hasNoneOption = (appearanceType == AppearanceType.HairFront || 
+                              appearanceType == AppearanceType.HairBack ||
+                              appearanceType == AppearanceType.Accessory ||
+                              appearanceType == AppearanceType.FaceFeature);
         
-        if (bHairOrAccessoryType)
+        if (hasNoneOption)
         {
             appearanceCount += 1;
         }
@@ -171,7 +171,7 @@ public class SpawnAppearanceOptions
 
             if (i < appearanceCount)
             {
-                if (bHairOrAccessoryType && i == 0)
+                if (hasNoneOption && i == 0)
                 {
                     cachedAppearanceItems[i].ConfigureNoneOption(appearanceType, noneIconSprite);
                     cachedAppearanceItems[i].ShowButton();
@@ -180,7 +180,7 @@ public class SpawnAppearanceOptions
                 else
                 {
                     // The "none" entry at index 0 moves every appearance down by one.
-                    int filteredAppearanceIndex = bHairOrAccessoryType ? i - 1 : i;
+                    int filteredAppearanceIndex = hasNoneOption ? i - 1 : i;
                     
                     if (filteredAppearanceIndex >= 0 && filteredAppearanceIndex < filteredAppearances.Count && 
                         filteredAppearances[filteredAppearanceIndex] != null)
