@@ -243,8 +243,6 @@ public class CustomiseAppearanceColours
 
   private void ApplyColourChanges(HSV newHSV)
   {
-    AppearanceManager manager = customiseColour.AppearanceManager;
-
     if (isSkinColourMode)
     {
       ApplySkinColor(newHSV);

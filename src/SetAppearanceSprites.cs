@@ -262,8 +262,7 @@ public class SetAppearanceSprites
 
         AppearanceLayer[] layers = appearanceNullable.Value.layers;
 
-        string dictKeyForMap = $"{type}.{spawnedCache.appearanceName}";
-        int[] colorMap = GetOrBuildChangeableColorIndexMap(dictKeyForMap, layers);
+        int[] colorMap = GetOrBuildChangeableColorIndexMap(dictKey, layers);
 
         int hsvIndex = 0;
 
@@ -294,9 +293,9 @@ public class SetAppearanceSprites
         }
     }
 
-    private Appearance? GetAppearanceFromDict(string appearenceName)
+    private Appearance? GetAppearanceFromDict(string dictKey)
     {
-        if (appearanceManager.appearanceDict.TryGetValue(appearenceName, out Appearance val))
+        if (appearanceManager.appearanceDict.TryGetValue(dictKey, out Appearance val))
         {
             return val;
         }
