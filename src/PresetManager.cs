@@ -158,9 +158,9 @@ public class PresetManager : MonoBehaviour
     {
         if (itemsInCurrentRow == 0)
         {
-            var rowTransform = Instantiate(presetRowPrefab, presetContainer);
-            spawnedRows.Add(rowTransform);
-            return rowTransform.transform;
+            var row = Instantiate(presetRowPrefab, presetContainer);
+            spawnedRows.Add(row);
+            return row.transform;
         }
         return currentRowTransform;
     }
@@ -209,8 +209,7 @@ public class PresetManager : MonoBehaviour
         if (item.LoadButton != null && !isEmptySlot)
         {
             item.LoadButton.onClick.RemoveAllListeners();
-            var presetToLoad = preset;
-            item.LoadButton.onClick.AddListener(() => LoadPreset(presetToLoad));
+            item.LoadButton.onClick.AddListener(() => LoadPreset(preset));
         }
 
         if (item.DeleteButton != null && !isEmptySlot)
