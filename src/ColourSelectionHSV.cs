@@ -244,13 +244,12 @@ public class ColourSelectionHSV
         brightnessSlider.value = brightness * 100f;
         
         // Update colors
-        float normH = hue;
         if (saturationBarMat != null)
         {
-            saturationBarMat.SetFloat("_Hue", normH);
+            saturationBarMat.SetFloat("_Hue", hue);
             saturationBarImage.SetMaterialDirty();
         }
-        Color hueColor = Color.HSVToRGB(normH, 1f, 1f);
+        Color hueColor = Color.HSVToRGB(hue, 1f, 1f);
         if (brightnessBarImage != null)
             brightnessBarImage.color = hueColor;
         

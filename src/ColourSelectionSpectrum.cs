@@ -155,11 +155,8 @@ public class ColourSelectionSpectrum
         var rect = spectrumRect.rect;
         // InverseLerp clamps to 0-1. X maps to saturation and Y to brightness. For example, with
         // xMin -100 and xMax 100, x = 50 gives saturation 0.75.
-        var normalizedX = Mathf.InverseLerp(rect.xMin, rect.xMax, localPosition.x);
-        var normalizedY = Mathf.InverseLerp(rect.yMin, rect.yMax, localPosition.y);
-        
-        saturation = normalizedX;
-        brightness = normalizedY;
+        saturation = Mathf.InverseLerp(rect.xMin, rect.xMax, localPosition.x);
+        brightness = Mathf.InverseLerp(rect.yMin, rect.yMax, localPosition.y);
     }
 
     /// <summary>
