@@ -266,7 +266,7 @@ public class ScreenColourAnalyzer : MonoBehaviour
         if (canvas.renderMode == RenderMode.ScreenSpaceOverlay)
         {
             // In Screen Space Overlay, RectTransform position is in screen space
-            characterScreenPos = (Vector2)characterRect.position;
+            characterScreenPos = characterRect.position;
         }
         else
         {
@@ -304,8 +304,8 @@ public class ScreenColourAnalyzer : MonoBehaviour
 
         // Sample region covering the scaled ring (diameter = scaledRadius * 2)
         int sampleSize = Mathf.CeilToInt(scaledRadius * 2.5f);
-        int centerX = screenX - sampleSize / 2;
-        int centerY = screenY - sampleSize / 2;
+        int captureLeft = screenX - sampleSize / 2;
+        int captureTop = screenY - sampleSize / 2;
 
         // Capture screen region
         IntPtr hdcScreen = GetDC(IntPtr.Zero);
@@ -319,7 +319,7 @@ public class ScreenColourAnalyzer : MonoBehaviour
         IntPtr hBitmap = CreateCompatibleBitmap(hdcScreen, sampleSize, sampleSize);
         IntPtr hOld = SelectObject(hdcMem, hBitmap);
 
-        BitBlt(hdcMem, 0, 0, sampleSize, sampleSize, hdcScreen, centerX, centerY, SRCCOPY);
+        BitBlt(hdcMem, 0, 0, sampleSize, sampleSize, hdcScreen, captureLeft, captureTop, SRCCOPY);
 
         // Sample pixels in circle around this position
         float angleStep = 360f / sampleCount;
@@ -349,8 +349,8 @@ public class ScreenColourAnalyzer : MonoBehaviour
 
             // Converts to the captured bitmap's coordinates. With radius 100, the point at 0°
             // lands at local (225,125).
-            int localX = sampleX - centerX;
-            int localY = sampleY - centerY;
+            int localX = sampleX - captureLeft;
+            int localY = sampleY - captureTop;
 
             // Sample pixel
             uint colorRef = GetPixel(hdcMem, localX, localY);
@@ -395,7 +395,7 @@ public class ScreenColourAnalyzer : MonoBehaviour
         if (canvas.renderMode == RenderMode.ScreenSpaceOverlay)
         {
             // In Screen Space Overlay, RectTransform position is in screen space
-            characterScreenPos = (Vector2)sampleRect.position;
+            characterScreenPos = sampleRect.position;
         }
         else
         {
