@@ -4,7 +4,7 @@ using UnityEngine.Events;
 
 /// <summary>
 /// Manages boost application, timing, and active boost state.
-/// Updated to use PlayerData as single source of truth.
+/// Uses PlayerData as single source of truth.
 /// </summary>
 public class BoostManager : MonoBehaviour
 {
@@ -27,7 +27,6 @@ public class BoostManager : MonoBehaviour
         return activeBoostCache.TryGetValue(boostType, out bool isActive) && isActive;
     }
 
-    // UPDATED: Load from PlayerData
     private void Start()
     {
         LoadBoosts();
@@ -51,7 +50,6 @@ public class BoostManager : MonoBehaviour
         }
     }
 
-    // UPDATED: Save to PlayerData
     public void ApplyBoost(BoostType boostType)
     {
         Debug.Log($"Applying boost: {boostType}");
