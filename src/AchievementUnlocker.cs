@@ -358,10 +358,10 @@ public class AchievementUnlocker : MonoBehaviour
         // All three states are read from the manager rather than from the applied boost, so the
         // order in which boosts are applied does not matter.
         var hasOverclock = boostManager.HasActiveBoost(BoostType.Overclock);
-        var hasViewers = boostManager.HasActiveBoost(BoostType.Viewbot);
-        var hasEnergy = boostManager.HasActiveBoost(BoostType.Agent);
+        var hasViewbot = boostManager.HasActiveBoost(BoostType.Viewbot);
+        var hasAgent = boostManager.HasActiveBoost(BoostType.Agent);
 
-        if (hasOverclock && hasViewers && hasEnergy)
+        if (hasOverclock && hasViewbot && hasAgent)
         {
             SteamAchievementHelper.Unlock(SteamAchievement.all_boosters_active);
             CheckAllAchievements();
