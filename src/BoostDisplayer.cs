@@ -63,8 +63,7 @@ public class BoostDisplayer : MonoBehaviour
         while (boost.IsActive())
         {
             // Update radial progress
-            float diff = 1- boost.GetProgress();
-            boostInfo.progressBar.fillAmount = diff;
+            boostInfo.progressBar.fillAmount = 1 - boost.GetProgress();
 
             // Update tooltip with current remaining seconds (1 decimal place)
             string content = $"{effectDescription}\n{boost.remainingDuration:F1} seconds remaining";

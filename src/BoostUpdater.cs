@@ -11,7 +11,6 @@ public class BoostUpdater : MonoBehaviour
     private void Update()
     {
         // Update all active boosts in PlayerData
-        float deltaTime = Time.deltaTime;
-        playerData.UpdateBoosts(deltaTime);
+        playerData.UpdateBoosts(Time.deltaTime);
     }
 }

@@ -206,10 +206,8 @@ public class PlayerData : ScriptableObject
     {
         var list = new List<string>(UnlockedStreamCategories);
         list.Add(categoryName);
-        
-        var updatedCategories = list;
 
-        saveFile.unlockedStreamCategories = updatedCategories.ToArray();
+        saveFile.unlockedStreamCategories = list.ToArray();
     }
 
     /// <summary>

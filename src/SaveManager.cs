@@ -55,8 +55,7 @@ public static class SaveManager
             if (envelope == null || string.IsNullOrEmpty(envelope.cipher) || string.IsNullOrEmpty(envelope.iv))
                 return false;
 
-            string json;
-            json = CryptoUtility.DecryptToJson(envelope);
+            string json = CryptoUtility.DecryptToJson(envelope);
 
             var payload = JsonUtility.FromJson<SaveFilePayload>(json);
             if (payload == null)
