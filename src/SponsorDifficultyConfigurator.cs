@@ -82,13 +82,13 @@ public class SponsorDifficultyConfigurator
         // Every gear bonus follows the monitor's pattern, perLevel * (level - 1), clamped at 0.
         // Level 1 gives nothing, and level 0 gives 0 rather than a negative. For example, 0.5 per
         // level at level 4 gives 1.5.
-        float targetPointsMultiplier = Mathf.Max(
+        float bonusPointsPerTarget = Mathf.Max(
             0f,
             minigameEquipmentBonuses.MouseBonusTargetPointsPerLevels
                 * (playerData.MouseLevel - 1)
         );
 
-        float passiveSecondMultiplier = Mathf.Max(
+        float bonusPointsPerSecond = Mathf.Max(
             0f,
             minigameEquipmentBonuses
                     .KeyboardBonusPassivePointsPerLevel
@@ -115,8 +115,8 @@ public class SponsorDifficultyConfigurator
         // Apply all equipment bonuses to the minigame
         clickTargetGame.ApplyEquipmentBonuses(
             extraTargetsBonus,
-            targetPointsMultiplier,
-            passiveSecondMultiplier,
+            bonusPointsPerTarget,
+            bonusPointsPerSecond,
             gameTimeBonus,
             targetZoomBonus,
             maxTargetsSpawned

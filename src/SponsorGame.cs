@@ -67,11 +67,11 @@ public class SponsorGame : MonoBehaviour
     /// Only a true result pays out. The next game is rescheduled after a loss too, and the timer
     /// counts from the end of this game, not from its start.
     /// </summary>
-    private void OnGameEnd(bool value)
+    private void OnGameEnd(bool didWin)
     {
         isPlaying = false;
         scheduler.ScheduleNextGame();
-        if (value)
+        if (didWin)
         {
             // Pays out one second after the game ends. nameof keeps the Invoke string tied to the
             // method if it is renamed.

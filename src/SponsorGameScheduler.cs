@@ -51,18 +51,18 @@ public class SponsorGameScheduler
             return;
         }
         // Calculate camera bonus
-        float analogBonusPerLevel =
+        float cameraBonusPerLevel =
             ConfigMinigameEquipmentBonuses.CameraBonusGameChancePerLevel;
         // Camera level 1 adds no chance. Each level above it adds CameraBonusGameChancePerLevel to
         // the per-second rate.
         float playerCameraLevel = PlayerData.CameraLevel;
-        float analogBonus = Mathf.Max(
+        float cameraBonus = Mathf.Max(
             0f,
-            analogBonusPerLevel * (playerCameraLevel - 1f)
+            cameraBonusPerLevel * (playerCameraLevel - 1f)
         );
         // Start chance
         float startChanceThisFrame =
-            (ConfigSponsorGame.GameChance + analogBonus) * Time.deltaTime;
+            (ConfigSponsorGame.GameChance + cameraBonus) * Time.deltaTime;
         // Determine whether to start
         bool doStartGame = UnityEngine.Random.value < startChanceThisFrame;
         // Start if so
