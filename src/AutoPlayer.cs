@@ -205,7 +205,7 @@ public class AutoPlayer : MonoBehaviour
         int currentLevelValue = playerData.Level;
         // The cast to long drops any fractional bits before rounding for display.
         long bitsToDisplay = NumberFormatter.RoundCurrencyForDisplay((long)currentBitsValue);
-        long clicksToDisplay = NumberFormatter.RoundCurrencyForDisplay((long)currentClicksValue);
+        long clicksToDisplay = NumberFormatter.RoundCurrencyForDisplay(currentClicksValue);
         currentBits = NumberFormatter.FormatBigNumber(bitsToDisplay);
         currentClicks = NumberFormatter.FormatBigNumber(clicksToDisplay);
         currentLevel = currentLevelValue;
@@ -251,11 +251,10 @@ public class AutoPlayer : MonoBehaviour
         cameraLevel = $"{playerData.CameraLevel} / {maxEquipmentLevel} ({playerData.CameraLevel * 100f / maxEquipmentLevel:F1}%)";
 
         // Average EQUIPMENT progress
-        float equipmentAvgPercent = ((playerData.MonitorLevel + playerData.KeyboardLevel +
+        equipmentAvgProgress = ((playerData.MonitorLevel + playerData.KeyboardLevel +
                                 playerData.MouseLevel + playerData.MicrophoneLevel +
                                 playerData.HeadsetLevel + playerData.CameraLevel) * 100f) /
                             (6f * maxEquipmentLevel);
-        equipmentAvgProgress = equipmentAvgPercent;
 
         // Update SPONSOR DISPLAYS
         SponsorRelationship[] sponsors = playerData.SponsorRelationships;

@@ -37,7 +37,7 @@ public class ClickTarget : MonoBehaviour, IPointerClickHandler
     {
         gameObject.SetActive(true);
         
-        targetImage.rectTransform.anchoredPosition = new Vector2(position.x, position.y);
+        targetImage.rectTransform.anchoredPosition = position;
         this.lifeTime = lifeTime;
         targetImage.rectTransform.sizeDelta = new Vector2(size, size);
 
