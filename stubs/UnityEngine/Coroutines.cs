@@ -108,7 +108,6 @@ namespace UnityEngine
                 catch (System.Exception e)
                 {
                     Debug.LogException(e);
-                    more = false;
                     coroutine.stack.Clear();
                     break;
                 }
