@@ -84,8 +84,6 @@ namespace PrimeTween
             return Runner.Add(target, duration, ease, t => target.anchoredPosition = start + (endValue - start) * t);
         }
 
-        public static Tween Delay(float duration, Action onComplete = null) => Delay(null, duration, onComplete);
-
         public static Tween Delay(object target, float duration, Action onComplete = null)
         {
             return Runner.Add(target, duration, Ease.Linear, t => { }).OnComplete(onComplete);

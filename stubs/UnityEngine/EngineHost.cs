@@ -82,7 +82,6 @@ namespace UnityEngine
             CoroutineRunner.Tick(false);
             Invoker.Tick();
             CoroutineRunner.Tick(true);
-            Input.EndFrame();
             foreach (var obj in destroyQueue.ToArray()) DestroyNow(obj);
             destroyQueue.Clear();
             if (QuitRequested && !HasQuit)

@@ -12,8 +12,6 @@ namespace UnityEngine
 {
     public partial class Object
     {
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             var source = original as GameObject ?? ((Component)(Object)original).gameObject;

@@ -31,8 +31,6 @@ namespace UnityEngine
 
         public static int FloorToInt(float f) => (int)Math.Floor(f);
 
-        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
-
         public static float Max(float a, float b) => Math.Max(a, b);
 
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;

@@ -22,8 +22,6 @@ namespace UnityEngine
         }
 
         public void SetFloat(string propertyName, float value) => floats[propertyName] = value;
-
-        public float GetFloat(string propertyName) => floats.TryGetValue(propertyName, out var value) ? value : 0f;
     }
 
     public abstract class Renderer : Component

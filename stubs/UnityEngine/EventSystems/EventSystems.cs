@@ -39,7 +39,6 @@ namespace UnityEngine.EventSystems
             Middle
         }
 
-        public Vector2 position { get; set; }
         public InputButton button { get; set; }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)

@@ -27,7 +27,6 @@ namespace UnityEngine.UI
 {
     public class RawImage : Graphic
     {
-        public Texture texture { get; set; }
     }
 }
 

@@ -34,7 +34,6 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        public string text { get; set; } = "";
     }
 
     public struct ColorBlock
@@ -46,6 +45,5 @@ namespace UnityEngine.UI
     {
         public float alpha { get; set; } = 1f;
         public bool blocksRaycasts { get; set; } = true;
-        public bool interactable { get; set; } = true;
     }
 }
