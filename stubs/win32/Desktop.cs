@@ -7,9 +7,6 @@ namespace Win32Desktop
 {
     public static class Desktop
     {
-        /// <summary>A window fill that paints nothing: the desktop shows through it.</summary>
-        public const uint Transparent = 0xFFFFFFFF;
-
         /// <summary>One 1920x1080 monitor, a dark background, no windows.</summary>
         [DllImport("user32.dll", EntryPoint = "desktop_reset")]
         public static extern void Reset();
@@ -51,10 +48,6 @@ namespace Win32Desktop
 
         [DllImport("user32.dll", EntryPoint = "desktop_window_state")]
         public static extern bool GetWindowState(IntPtr window, out WindowState state);
-
-        /// <summary>The window's place in the z-order, 0 for the topmost.</summary>
-        [DllImport("user32.dll", EntryPoint = "desktop_z_index")]
-        public static extern int ZIndex(IntPtr window);
 
         [DllImport("user32.dll", EntryPoint = "GetActiveWindow")]
         public static extern IntPtr ActiveWindow();

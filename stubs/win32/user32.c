@@ -36,7 +36,6 @@ typedef struct {
 #define WS_EX_TOPMOST 0x00000008
 #define HWND_TOPMOST ((void *)(intptr_t)-1)
 #define HWND_NOTOPMOST ((void *)(intptr_t)-2)
-#define HWND_TOP ((void *)(intptr_t)0)
 #define HWND_BOTTOM ((void *)(intptr_t)1)
 #define SWP_NOSIZE 0x0001
 #define SWP_NOMOVE 0x0002
@@ -183,16 +182,6 @@ int desktop_window_state(void *hwnd, WindowState *state)
     return 1;
 }
 
-/* The z-order position of a window, 0 for the topmost; -1 for no window. */
-int desktop_z_index(void *hwnd)
-{
-    Window *w = window_of(hwnd);
-    for (int i = 0; w && i < window_count; i++) {
-        if (z_order[i] == (int)(w - windows)) return i;
-    }
-    return -1;
-}
-
 /* Called by dwmapi: the window's frame covers its whole client area, which shows what lies
  * behind wherever the window draws nothing. */
 void desktop_make_glass(void *hwnd)
@@ -276,29 +265,19 @@ int EnumWindows(WNDENUMPROC callback, intptr_t lparam)
     return 1;
 }
 
-int GetWindowTextLengthA(void *hwnd)
+int GetWindowTextLength(void *hwnd)
 {
     Window *w = window_of(hwnd);
     return w ? (int)strlen(w->title) : 0;
 }
 
-int GetWindowTextLength(void *hwnd)
-{
-    return GetWindowTextLengthA(hwnd);
-}
-
-int GetWindowTextA(void *hwnd, char *text, int max_count)
+int GetWindowText(void *hwnd, char *text, int max_count)
 {
     Window *w = window_of(hwnd);
     if (!w || !text || max_count <= 0) return 0;
     strncpy(text, w->title, max_count - 1);
     text[max_count - 1] = 0;
     return (int)strlen(text);
-}
-
-int GetWindowText(void *hwnd, char *text, int max_count)
-{
-    return GetWindowTextA(hwnd, text, max_count);
 }
 
 int IsWindowVisible(void *hwnd)
@@ -361,7 +340,7 @@ void *MonitorFromWindow(void *hwnd, uint32_t flags)
     return MonitorFromPoint(centre, flags);
 }
 
-int GetMonitorInfoA(void *hmonitor, MONITORINFO *info)
+int GetMonitorInfo(void *hmonitor, MONITORINFO *info)
 {
     intptr_t index = (intptr_t)hmonitor - 1;
     if (index < 0 || index >= monitor_count || !info) return 0;
@@ -369,11 +348,6 @@ int GetMonitorInfoA(void *hmonitor, MONITORINFO *info)
     info->rcWork = monitors[index];
     info->dwFlags = index == 0 ? 1 : 0;
     return 1;
-}
-
-int GetMonitorInfo(void *hmonitor, MONITORINFO *info)
-{
-    return GetMonitorInfoA(hmonitor, info);
 }
 
 int GetCursorPos(POINT *point)
@@ -399,7 +373,7 @@ int ReleaseDC(void *hwnd, void *hdc)
     return hdc != NULL;
 }
 
-int32_t GetWindowLongA(void *hwnd, int index)
+int32_t GetWindowLong(void *hwnd, int index)
 {
     Window *w = window_of(hwnd);
     if (!w) return 0;
@@ -408,25 +382,15 @@ int32_t GetWindowLongA(void *hwnd, int index)
     return 0;
 }
 
-int32_t GetWindowLong(void *hwnd, int index)
-{
-    return GetWindowLongA(hwnd, index);
-}
-
 /* Returns the previous value. WS_EX_TOPMOST is only changed through SetWindowPos, as on Windows. */
-int32_t SetWindowLongA(void *hwnd, int index, int32_t value)
+int32_t SetWindowLong(void *hwnd, int index, int32_t value)
 {
     Window *w = window_of(hwnd);
     if (!w) return 0;
-    int32_t previous = GetWindowLongA(hwnd, index);
+    int32_t previous = GetWindowLong(hwnd, index);
     if (index == GWL_EXSTYLE) w->ex_style = value & ~WS_EX_TOPMOST;
     if (index == GWL_STYLE) w->style = value;
     return previous;
-}
-
-int32_t SetWindowLong(void *hwnd, int index, int32_t value)
-{
-    return SetWindowLongA(hwnd, index, value);
 }
 
 int SetLayeredWindowAttributes(void *hwnd, uint32_t key, uint8_t alpha, uint32_t flags)
