@@ -59,7 +59,7 @@ public class ApplyStateBasedAppearance
         }
     }
 
-    // Called by StateBasedAppearanceController to change mood
+    // Called by CustomiseAppearance to change mood
     public void SetMood(Mood mood)
     {
         // Repeating the current mood does nothing. currentMood starts at its default value, so a

@@ -85,7 +85,7 @@ public class CustomiseAppearance : MonoBehaviour
         loadSavedAppearance.Load();
     }
     
-    // Called by StateBasedAppearanceController to change mood
+    // Called by CharacterAnimationManager to change mood
     public void SetMood(Mood mood)
     {
         applyStateBasedAppearance?.SetMood(mood);

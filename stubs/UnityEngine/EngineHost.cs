@@ -82,6 +82,7 @@ namespace UnityEngine
             CoroutineRunner.Tick(false);
             Invoker.Tick();
             CoroutineRunner.Tick(true);
+            Input.EndFrame();
             foreach (var obj in destroyQueue.ToArray()) DestroyNow(obj);
             destroyQueue.Clear();
             if (QuitRequested && !HasQuit)

@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine.Input (engine host, not rebuilt): state that the host sets; GetKeyDown
-// sees no key press.
+// Stand-in for UnityEngine.Input (engine host, not rebuilt): state that the host sets. A key
+// pressed by the host is down for the next frame.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum KeyCode
@@ -12,6 +14,9 @@ namespace UnityEngine
 
     public static class Input
     {
+        private static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> pressedThisFrame = new HashSet<KeyCode>();
+
         /// <summary>Host: the pointer's position in screen pixels.</summary>
         public static Vector3 mousePosition { get; set; }
 
@@ -23,13 +28,25 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) => mouseButtons[button];
 
-        public static bool GetKeyDown(KeyCode key) => false;
+        public static bool GetKeyDown(KeyCode key) => pressedThisFrame.Contains(key);
+
+        /// <summary>Host: the key goes down at the next frame.</summary>
+        public static void PressKey(KeyCode key) => pressed.Add(key);
 
         internal static void Reset()
         {
+            pressed.Clear();
+            pressedThisFrame.Clear();
             mousePosition = Vector3.zero;
             anyKey = false;
             System.Array.Clear(mouseButtons, 0, mouseButtons.Length);
+        }
+
+        internal static void EndFrame()
+        {
+            pressedThisFrame.Clear();
+            pressedThisFrame.UnionWith(pressed);
+            pressed.Clear();
         }
     }
 }
